@@ -1,0 +1,273 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using System.Reflection;
+using System.Text.RegularExpressions;
+
+namespace ViennaConv
+{
+    /// <summary>
+    /// Runs three external tools one after another: the encoder makes the VOB, the authoring tool
+    /// builds the DVD folder, then a disc is burned or an image made. Progress is kept in static
+    /// fields for other code to read.
+    /// </summary>
+    class DVDCreate
+    {
+        string VobEncodeMSG = "";
+        string macska = "\"";
+
+        public static string temp = Path.GetTempPath();
+        public static string windir = Environment.GetEnvironmentVariable("WINDIR");
+        public static string programfiles = Environment.GetEnvironmentVariable("PROGRAMFILES");
+        public static string allusers = Environment.GetEnvironmentVariable("USERPROFILE");
+        public static string desktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+        public static string system = Environment.GetFolderPath(Environment.SpecialFolder.System);
+
+        private static string RootPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+
+        public static string DVDAuthorPath = RootPath + "\\DVDAuthor\\dvdauthor.exe";
+        public static string mkisoPath = RootPath + "\\mkisofs.exe";
+
+        public static bool BurnDVD = false;
+        public static int WriteSpeed = 4;
+
+        public static bool HideCMD = true;
+
+        public static string Progress = null;
+        public static string dvdLenght = null;
+        public static string DvdFileSize = null;
+        public static string DvdStandard = null;
+
+        static void TempFolderCreate()
+        {
+            // GetTempPath already ends with a separator, so this path contains a doubled
+            // backslash, which Windows accepts.
+            if (!Directory.Exists(temp + "\\vienna-encoder"))
+            {
+                Directory.CreateDirectory(temp + "\\vienna-encoder");
+            }
+        }
+
+        public void DVDEncoding(string inputFile, string DVDVOBOutput)
+        {
+            if (DvdStandard == null || DvdStandard == "")
+            {
+                // Appending to null yields "pal", so PAL is the default standard.
+                DvdStandard += "pal";
+            }
+
+            Process videovobprocess = new Process();
+            videovobprocess.StartInfo.FileName = FFMPEG.ffmpegPath;
+            videovobprocess.StartInfo.WorkingDirectory = Path.GetDirectoryName(FFMPEG.ffmpegPath);
+            // The standard is joined into the target name, for example "pal-dvd" or "ntsc-dvd". -y
+            // overwrites an existing output file.
+            videovobprocess.StartInfo.Arguments = "-y -i \"" + inputFile + "\"  -target " + DvdStandard + "-dvd -aspect 16:9 -ac 2 \"" + DVDVOBOutput + "\"";
+            if (HideCMD == true)
+            {
+                videovobprocess.StartInfo.CreateNoWindow = true;
+                videovobprocess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            }
+            videovobprocess.StartInfo.UseShellExecute = false;
+            // Exited only fires when this is true.
+            videovobprocess.EnableRaisingEvents = true;
+            videovobprocess.StartInfo.RedirectStandardOutput = true;
+            videovobprocess.StartInfo.RedirectStandardError = true;
+            videovobprocess.OutputDataReceived += new DataReceivedEventHandler(vob_DataReceived);
+            videovobprocess.ErrorDataReceived += new DataReceivedEventHandler(vob_DataReceived);
+            videovobprocess.Exited += new EventHandler(VideoVob_Exited);
+            videovobprocess.Start();
+            // Asynchronous reads can only begin after Start, and both streams must be read for the
+            // DataReceived handlers to run.
+            videovobprocess.BeginOutputReadLine();
+            videovobprocess.BeginErrorReadLine();
+        }
+
+        /// <summary>
+        /// Сообщения с консоли
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        public void vob_DataReceived(object sender, DataReceivedEventArgs e)
+        {
+            // The handlers run on thread-pool threads, so static fields written here are updated
+            // off the UI thread. A null Data marks the end of a stream.
+            String data = e.Data;
+            Process p = (Process)sender;
+            if (!String.IsNullOrEmpty(data))
+            {
+                int processId = p.Id;
+                VobEncodeMSG = data;
+                FFInfo();
+            }
+        }
+
+        private void VideoVob_Exited(object sender, EventArgs e)
+        {
+        }
+
+        private void FFInfo()
+        {
+            // Progress is parsed only while the vienna-encoder temp folder exists. DVDEncoding
+            // does not create it; TempFolderCreate in DVDCreateing does.
+            if (Directory.Exists(DVDCreate.temp + "\\vienna-encoder"))
+            {
+                string InfoData = "";
+                if (VobEncodeMSG != "")
+                {
+                    InfoData = VobEncodeMSG;
+                    if (InfoData.Contains("time="))
+                    {
+                        // Takes the first hh:mm:ss on the line. If there is none, dvdLenght
+                        // becomes an empty string.
+                        string textchr = @"\d{2}:\d{2}:\d{2}";
+                        Regex Rxtime = new Regex(textchr, RegexOptions.IgnoreCase);
+                        Match Rxtm = Rxtime.Match(InfoData);
+                        String Rxtl = Rxtm.ToString();
+                        dvdLenght = Rxtl;
+
+                        string textchr2 = @"\d{1,8}kB";
+                        Regex RxSizeF = new Regex(textchr2, RegexOptions.IgnoreCase);
+                        Match RxSzie = RxSizeF.Match(InfoData);
+                        String FSize = RxSzie.ToString();
+                        // Splits on any run of spaces, commas, 'k' or 'B'. For example, "12345kB"
+                        // gives ["12345", ""], so index 0 holds the number.
+                        string[] FileSizeS = System.Text.RegularExpressions.Regex.Split(FSize, @"[\s,kB]+");
+
+                        // Example: 12345 / 1024 = 12.056 MB. If the line has "time=" but no "kB"
+                        // figure, FSize is empty, and Double.Parse throws on the empty string.
+                        double trsize = Double.Parse(FileSizeS[0].ToString()) / 1024;
+                        DvdFileSize = String.Format("{0:0.000}", trsize) + " MB";
+                    }
+                }
+            }
+        }
+
+        public void DVDCreateing(string inputFile, string DVDOutput)
+        {
+            TempFolderCreate();
+            String VobFrame = "";
+            if (DvdStandard != null && DvdStandard != "")
+            {
+                // The trailing space keeps this option separate from the following -f.
+                VobFrame = "--video="+ DvdStandard + " ";
+            }
+
+            Process dvdprocess = new Process();
+
+            dvdprocess.StartInfo.FileName = DVDAuthorPath;
+            dvdprocess.StartInfo.WorkingDirectory = Path.GetDirectoryName(DVDAuthorPath);
+            dvdprocess.StartInfo.Arguments = "-t -o \"" + DVDOutput + "\" "+VobFrame+"-f " + macska + inputFile + macska;
+            if (HideCMD == true)
+            {
+                dvdprocess.StartInfo.CreateNoWindow = true;
+                dvdprocess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            }
+            dvdprocess.EnableRaisingEvents = true;
+            dvdprocess.Exited += new EventHandler(DVDDecode_Exited);
+            dvdprocess.StartInfo.UseShellExecute = false;
+            dvdprocess.StartInfo.RedirectStandardOutput = true;
+            dvdprocess.StartInfo.RedirectStandardError = true;
+            dvdprocess.OutputDataReceived += new DataReceivedEventHandler(dvdencode_DataReceived);
+            dvdprocess.ErrorDataReceived += new DataReceivedEventHandler(dvdencode_DataReceived);
+            dvdprocess.Start();
+        }
+
+        /// <summary>
+        /// Сообщения с консоли
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        public void dvdencode_DataReceived(object sender, DataReceivedEventArgs e)
+        {
+            String data = e.Data;
+            Process p = (Process)sender;
+            if (!String.IsNullOrEmpty(data))
+            {
+                int processId = p.Id;
+                string InfoData = data;
+                // Same parsing as FFInfo, applied to the authoring tool's output.
+                if (InfoData.Contains("time="))
+                {
+                    string textchr = @"\d{2}:\d{2}:\d{2}";
+                    Regex Rxtime = new Regex(textchr, RegexOptions.IgnoreCase);
+                    Match Rxtm = Rxtime.Match(InfoData);
+                    String Rxtl = Rxtm.ToString();
+                    dvdLenght = Rxtl;
+
+                    string textchr2 = @"\d{1,8}kB";
+                    Regex RxSizeF = new Regex(textchr2, RegexOptions.IgnoreCase);
+                    Match RxSzie = RxSizeF.Match(InfoData);
+                    String FSize = RxSzie.ToString();
+                    string[] FileSizeS = System.Text.RegularExpressions.Regex.Split(FSize, @"[\s,kB]+");
+
+                    double trsize = Double.Parse(FileSizeS[0].ToString()) / 1024;
+                    DvdFileSize = String.Format("{0:0.000}", trsize) + " MB";
+                }
+            }
+        }
+
+        private void DVDDecode_Exited(object sender, EventArgs e)
+        {
+            // BurnDVD, read when the authoring process exits, decides between burning and creating
+            // an image.
+            if (BurnDVD == true)
+            {
+                BurningDVD("", "");
+            }
+            else
+            {
+                ISOCreate("", "");
+            }
+        }
+
+        private void BurningDVD(string DVDFiles, string DVDDrive)
+        {
+            Process burnprocess = new Process();
+
+            burnprocess.StartInfo.FileName = "cmd.exe";
+            burnprocess.StartInfo.WorkingDirectory = Path.GetDirectoryName(DVDAuthorPath);
+            // The whole command line is wrapped in one extra pair of quotes because cmd /C strips
+            // the first and last quote when the text starts with one. The quotes around the
+            // executable path and arguments then survive. Error output goes to DVDBurn.txt inside
+            // the vienna-encoder temp folder.
+            burnprocess.StartInfo.Arguments = "/C " + macska + macska + DVDAuthorPath + macska + " -t -o \"" + DVDFiles + "\" -f " + macska + DVDDrive + macska + " 2>\"" + temp + "vienna-encoder\\DVDBurn.txt\"" + macska;
+            if (HideCMD == true)
+            {
+                burnprocess.StartInfo.CreateNoWindow = true;
+                burnprocess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            }
+            burnprocess.EnableRaisingEvents = true;
+            burnprocess.Exited += new EventHandler(Burn_Exited);
+            burnprocess.Start();
+        }
+
+        private void Burn_Exited(object sender, EventArgs e)
+        {
+        }
+
+        private void ISOCreate(string DVDFiles, string ISOOutput)
+        {
+            Process iscreate = new Process();
+            iscreate.StartInfo.FileName = "cmd.exe";
+            iscreate.StartInfo.WorkingDirectory = Path.GetDirectoryName(mkisoPath);
+            // Same quoting as the burn command: cmd /C strips the outer pair, so the quoted
+            // mkisofs path stays intact. Error output goes to DVDISO.txt in the vienna-encoder
+            // temp folder.
+            iscreate.StartInfo.Arguments = "/C " + macska + macska + mkisoPath + macska + " -dvd-video -o \"" + ISOOutput + "\" -o " + macska + DVDFiles + macska + " 2>\"" + temp + "vienna-encoder\\DVDISO.txt\"" + macska;
+            if (HideCMD == true)
+            {
+                iscreate.StartInfo.CreateNoWindow = true;
+                iscreate.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            }
+            iscreate.EnableRaisingEvents = true;
+            iscreate.Exited += new EventHandler(ISO_Exited);
+            iscreate.Start();
+        }
+
+        private void ISO_Exited(object sender, EventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.ComponentModel;
+using Microsoft.Win32;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.IO.Compression;
+using SharpCompress.Archive;
+using SharpCompress.Common;
+using System.Windows.Ink;
+using System.Windows.Threading;
+using Application = System.Windows.Application;
+using Button = System.Windows.Controls.Button;
+using ContextMenu = System.Windows.Controls.ContextMenu;
+using MenuItem = System.Windows.Controls.MenuItem;
+using MessageBox = System.Windows.MessageBox;
+using ViennaConv;
+
+namespace JalsaNia
+{
+    public partial class LogWindow : Window
+    {
+        public int ID;
+        public string Switch = "";
+        string temp = Path.GetTempPath();
+        DispatcherTimer timer = new DispatcherTimer();
+        public LogWindow()
+        {
+            this.InitializeComponent();
+        }
+
+
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            timer.Interval = TimeSpan.FromSeconds(1);
+            timer.Tick += timer_Tick;
+            SwitchTb.Text = Switch;
+            // Only a non-empty dictionary starts the live feed; ID must still be a key in it, or
+            // the lookup throws.
+            if (FFMPEG.FFMpegDict.Count > 0)
+            {
+                for (int i = 0; i < FFMPEG.FFMpegDict[ID].Count(); i++)
+                {
+                    LogText.Inlines.Add(FFMPEG.FFMpegDict[ID][i] + "\n");
+                }
+                timer.Start();
+            }
+        }
+
+        /// <summary>
+        /// Each second appends only the latest line, so lines added faster than once a second are
+        /// skipped and an unchanged line repeats.
+        /// </summary>
+        void timer_Tick(object sender, EventArgs e)
+        {
+            LogText.Inlines.Add(FFMPEG.FFMpegDict[ID].Last() + "\n");
+        }
+
+
+        public delegate void IsClosedEventHandler(bool IsClose);
+
+        public event IsClosedEventHandler IsLog;
+
+        /// <summary>
+        /// Stopping the timer before raising IsLog stops further ticks; IsLog throws if no handler
+        /// is attached.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            timer.Stop();
+            IsLog(false);
+        }
+
+    }
+}
