@@ -13,10 +13,12 @@ namespace ViennaConv
     /// builds the DVD folder, then a disc is burned or an image made. Progress is kept in static
     /// fields for other code to read.
     /// </summary>
-    class DVDCreate
+    public class DVDCreate
     {
         string VobEncodeMSG = "";
         string macska = "\"";
+        string VobFile = "";
+        string DVDFolder = "";
 
         public static string temp = Path.GetTempPath();
         public static string windir = Environment.GetEnvironmentVariable("WINDIR");
@@ -39,6 +41,8 @@ namespace ViennaConv
         public static string dvdLenght = null;
         public static string DvdFileSize = null;
         public static string DvdStandard = null;
+        /// <summary>The ISO file to make, or with BurnDVD the drive to write to.</summary>
+        public static string Target = "";
 
         static void TempFolderCreate()
         {
@@ -57,6 +61,9 @@ namespace ViennaConv
                 // Appending to null yields "pal", so PAL is the default standard.
                 DvdStandard += "pal";
             }
+            TempFolderCreate();
+            VobFile = DVDVOBOutput;
+            Progress = "0%";
 
             Process videovobprocess = new Process();
             videovobprocess.StartInfo.FileName = FFMPEG.ffmpegPath;
@@ -103,14 +110,17 @@ namespace ViennaConv
             }
         }
 
+        /// <summary>
+        /// The DVD folder is made next to the VOB, under the VOB's name.
+        /// </summary>
         private void VideoVob_Exited(object sender, EventArgs e)
         {
+            DVDCreateing(VobFile, Path.Combine(Path.GetDirectoryName(VobFile), Path.GetFileNameWithoutExtension(VobFile)));
         }
 
         private void FFInfo()
         {
-            // Progress is parsed only while the vienna-encoder temp folder exists. DVDEncoding
-            // does not create it; TempFolderCreate in DVDCreateing does.
+            // Progress is parsed only while the vienna-encoder temp folder exists.
             if (Directory.Exists(DVDCreate.temp + "\\vienna-encoder"))
             {
                 string InfoData = "";
@@ -147,6 +157,7 @@ namespace ViennaConv
         public void DVDCreateing(string inputFile, string DVDOutput)
         {
             TempFolderCreate();
+            DVDFolder = DVDOutput;
             String VobFrame = "";
             if (DvdStandard != null && DvdStandard != "")
             {
@@ -172,6 +183,8 @@ namespace ViennaConv
             dvdprocess.OutputDataReceived += new DataReceivedEventHandler(dvdencode_DataReceived);
             dvdprocess.ErrorDataReceived += new DataReceivedEventHandler(dvdencode_DataReceived);
             dvdprocess.Start();
+            dvdprocess.BeginOutputReadLine();
+            dvdprocess.BeginErrorReadLine();
         }
 
         /// <summary>
@@ -212,14 +225,33 @@ namespace ViennaConv
         {
             // BurnDVD, read when the authoring process exits, decides between burning and creating
             // an image.
+            TableOfContents(DVDFolder);
             if (BurnDVD == true)
             {
-                BurningDVD("", "");
+                // The authoring tool writes the title from the VOB straight to the drive.
+                BurningDVD(Target, VobFile);
             }
             else
             {
-                ISOCreate("", "");
+                ISOCreate(DVDFolder, Target);
             }
+        }
+
+        /// <summary>
+        /// Writes the DVD's table of contents (VIDEO_TS.IFO) into a folder that holds its titles,
+        /// which players and the image tool need.
+        /// </summary>
+        private void TableOfContents(string DVDFiles)
+        {
+            Process tocprocess = new Process();
+            tocprocess.StartInfo.FileName = DVDAuthorPath;
+            tocprocess.StartInfo.WorkingDirectory = Path.GetDirectoryName(DVDAuthorPath);
+            tocprocess.StartInfo.Arguments = "-o " + macska + DVDFiles + macska + " -T";
+            tocprocess.StartInfo.CreateNoWindow = true;
+            tocprocess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            tocprocess.StartInfo.UseShellExecute = false;
+            tocprocess.Start();
+            tocprocess.WaitForExit();
         }
 
         private void BurningDVD(string DVDFiles, string DVDDrive)
@@ -245,6 +277,8 @@ namespace ViennaConv
 
         private void Burn_Exited(object sender, EventArgs e)
         {
+            TableOfContents(Target);
+            Progress = "100%";
         }
 
         private void ISOCreate(string DVDFiles, string ISOOutput)
@@ -255,7 +289,7 @@ namespace ViennaConv
             // Same quoting as the burn command: cmd /C strips the outer pair, so the quoted
             // mkisofs path stays intact. Error output goes to DVDISO.txt in the vienna-encoder
             // temp folder.
-            iscreate.StartInfo.Arguments = "/C " + macska + macska + mkisoPath + macska + " -dvd-video -o \"" + ISOOutput + "\" -o " + macska + DVDFiles + macska + " 2>\"" + temp + "vienna-encoder\\DVDISO.txt\"" + macska;
+            iscreate.StartInfo.Arguments = "/C " + macska + macska + mkisoPath + macska + " -dvd-video -o \"" + ISOOutput + "\" " + macska + DVDFiles + macska + " 2>\"" + temp + "vienna-encoder\\DVDISO.txt\"" + macska;
             if (HideCMD == true)
             {
                 iscreate.StartInfo.CreateNoWindow = true;
@@ -268,6 +302,7 @@ namespace ViennaConv
 
         private void ISO_Exited(object sender, EventArgs e)
         {
+            Progress = "100%";
         }
     }
 }

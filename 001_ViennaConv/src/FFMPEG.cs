@@ -974,7 +974,7 @@ namespace ViennaConv
                     ffprobe.WaitForExit();
                     foreach (string o in FFmpegProcessOut)
                     {
-                        if (o.Contains("Duration:"))
+                        if (o != null && o.Contains("Duration:"))
                         {
                             // This captures the text after the first ": " up to the next comma.
                             // For "Duration: 00:01:05.42, start: 0.0" that is "00:01:05.42". After
@@ -1467,8 +1467,16 @@ namespace ViennaConv
             System.Environment.Exit(0);
         }
 
+        /// <summary>
+        /// With Logging on, appends the job's command and output lines to the file LogPath.
+        /// </summary>
         private void LogExport(int ID)
         {
+            if (Logging)
+            {
+                File.AppendAllText(LogPath, FFMpegCommands[ID]);
+                File.AppendAllLines(LogPath, FFMpegDict[ID]);
+            }
         }
 
         //Filename, lenght, progresk tuzsuk
@@ -1519,7 +1527,7 @@ namespace ViennaConv
                 ffprobe.WaitForExit();
                 foreach (string o in FFmpegProcessOut)
                 {
-                    if (o.Contains("Duration:"))
+                    if (o != null && o.Contains("Duration:"))
                     {
                         string regex6 = "\\: ([^,]*)";
                         Regex r6 = new Regex(regex6, RegexOptions.IgnoreCase);
@@ -1686,7 +1694,7 @@ namespace ViennaConv
             // cmd /C removes the first and last quote when the line starts with one. The extra
             // leading quote keeps the quoted encoder path intact, for example /C
             // ""C:\app\ffmpeg.exe" -f dshow ... "out.mp3"".
-            process.StartInfo.Arguments = "/C " + macska + macska + ffmpegPath + macska + " -f dshow -y -i audio=\"" + SourceAudioCard + "\" -c:a " + AudioRecCodecs + " -b:a " + AudioRecBitrate + " " + macska + outfile + macska;
+            process.StartInfo.Arguments = "/C " + macska + macska + ffmpegPath + macska + " -f dshow -y -i audio=\"" + SourceAudioCard + "\" -c:a " + AudioRecCodecs + " -b:a " + AudioRecBitrate + " " + macska + outfile + macska + macska;
             if (HideCMD == true)
             {
                 process.StartInfo.CreateNoWindow = true;
@@ -1702,6 +1710,7 @@ namespace ViennaConv
             process.ErrorDataReceived += record_DataReceived;
             process.Start();
             AudioRecID = process.Id;
+            FFMpegStop.Recordings[process.Id] = process;
             RecDict.Add(process.Id, new List<string> { "Elinditva: " + process.Id.ToString() + " Fájlnév: " + outfile });
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
@@ -1831,7 +1840,7 @@ namespace ViennaConv
             Process process = new Process();
             process.StartInfo.FileName = "cmd.exe";
             process.StartInfo.WorkingDirectory = Path.GetDirectoryName(ffmpegPath);
-            process.StartInfo.Arguments = "/C " + macska + macska + ffmpegPath + macska + " -y" + audiod + " -f gdigrab -framerate " + framerate + selection + " -i " + vdevice + " -vcodec " + VideoRecCodecs + " -b:v " + VideoRecBitrate + " " + macska + outfile + macska;
+            process.StartInfo.Arguments = "/C " + macska + macska + ffmpegPath + macska + " -y" + audiod + " -f gdigrab -framerate " + framerate + selection + " -i " + vdevice + " -vcodec " + VideoRecCodecs + " -b:v " + VideoRecBitrate + " " + macska + outfile + macska + macska;
             if (HideCMD == true)
             {
                 process.StartInfo.CreateNoWindow = true;
@@ -1848,6 +1857,7 @@ namespace ViennaConv
             process.Start();
             RecVState = true;
             VideoRecID = process.Id;
+            FFMpegStop.Recordings[process.Id] = process;
             RecDict.Add(process.Id, new List<string> { "Elinditva: " + process.Id.ToString() + " Fájlnév: " + outfile });
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();

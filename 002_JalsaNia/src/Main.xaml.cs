@@ -15,20 +15,17 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using MediaInfoLib;
 using Microsoft.Win32;
-using Microsoft.Windows;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Ini;
 using JalsaNia.Control;
 using JalsaNia.Forms;
 using ViennaConv;
 using JalsaNia;
-using JalsaNia.UC;
-using ViennaYoutube;
+using ViennaEncoderYoutube;
 using Application = System.Windows.Application;
 using File = System.IO.File;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
-using JalsaNia.UC.ProgressPreview;
 using TabControl = System.Windows.Controls.TabControl;
 namespace JalsaNia
 {
@@ -69,7 +66,7 @@ namespace JalsaNia
                                                  WPFTaskDialog.Icons.SecurityWarning) {cancelButton = {Content = "OK"}};
                     // Owning the dialog to this window keeps it in front of the window and modal
                     // to it.
-                    dialog.Owner=GetWindow(this);
+                    dialog.Owner=Window.GetWindow(this);
                     dialog.ShowDialog();
                 }
             }
@@ -80,7 +77,7 @@ namespace JalsaNia
             // The timer is stopped before closing so it does not tick against a window that is
             // going away.
             EncodeTimer.Stop();
-            Window window = GetWindow(this);
+            Window window = Window.GetWindow(this);
             window.Close();
         }
         // CutList1
@@ -206,7 +203,7 @@ namespace JalsaNia
                         window.CoverPath = ListviewObject.ListImage_Thumbnail;
                     }
                     //Get the current 'MainWindow' instance that we are in.
-                    window.Owner = GetWindow(this);
+                    window.Owner = Window.GetWindow(this);
                     window.MetaDataAvailable += new MetadataForm.TextAvailableEventHandler(MetaData_TextAvailable);
                     window.ShowDialog();    
                 }

@@ -12,7 +12,7 @@ namespace JalsaNia
     using System.Windows.Controls;
     using System.Windows.Media;
     using NAudio.CoreAudioApi;
-    using ViennaYoutube;
+    using ViennaEncoderYoutube;
     using Forms;
 
     /// <summary>

@@ -15,7 +15,7 @@ using System.Windows.Shell;
 using System.Windows.Interop;
 using NAudio.CoreAudioApi;
 using System.Runtime.InteropServices.ComTypes;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Data;
 using JalsaNia.Properties;
 using System.Collections.Generic;

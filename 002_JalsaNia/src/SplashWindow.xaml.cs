@@ -134,7 +134,7 @@ namespace JalsaNia
         {
             if (System.IO.File.Exists(RootPath + "\\Configs\\FileList.txt"))
             {
-                System.IO.StreamReader sr = new System.IO.StreamReader(RootPath + " \\Configs\\FileList.txt");
+                System.IO.StreamReader sr = new System.IO.StreamReader(RootPath + "\\Configs\\FileList.txt");
                 var allLines = File.ReadLines(RootPath + "\\Configs\\FileList.txt").ToList();
                 CheckProgressBar.Maximum = allLines.Count;
                

@@ -922,11 +922,11 @@ namespace JalsaNia
             {
                 // Any effect other than "none" clears the "none" toggle. Fade in/out can still
                 // combine with the colour effects.
-                if ((sender as Microsoft.Windows.Controls.Ribbon.RibbonToggleButton) != effToggleBt0)
+                if ((sender as System.Windows.Controls.Ribbon.RibbonToggleButton) != effToggleBt0)
                 {
                     effToggleBt0.IsChecked = false;
                 }
-                if ((sender as Microsoft.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt0)
+                if ((sender as System.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt0)
                 {
                     effToggleBt1.IsChecked = false;
                     effToggleBt2.IsChecked = false;
@@ -935,22 +935,22 @@ namespace JalsaNia
                     this.BWIcon.Visibility = Visibility.Hidden;
                     this.SepiaIcon.Visibility = Visibility.Hidden;
                 }
-                if ((sender as Microsoft.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt1)
+                if ((sender as System.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt1)
                 {
                     EffectFadeIn = true;
                 }
-                if ((sender as Microsoft.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt2)
+                if ((sender as System.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt2)
                 {
                     EffectFadeOut = true;
                 }
                 // Black-and-white and sepia exclude each other. Checking one unchecks the other.
-                if ((sender as Microsoft.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt3)
+                if ((sender as System.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt3)
                 {
                     effToggleBt4.IsChecked = false;
                     this.BWIcon.Visibility = Visibility.Visible;
                     this.SepiaIcon.Visibility = Visibility.Hidden;
                 }
-                if ((sender as Microsoft.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt4)
+                if ((sender as System.Windows.Controls.Ribbon.RibbonToggleButton) == effToggleBt4)
                 {
                     effToggleBt3.IsChecked = false;
                     this.SepiaIcon.Visibility = Visibility.Visible;
@@ -960,11 +960,11 @@ namespace JalsaNia
                     this.Brightness = 0;
                     this.BrightnessLB.Content = "0.0";
                 }
-                if ((sender as Microsoft.Windows.Controls.Ribbon.RibbonToggleButton).Tag != null)
+                if ((sender as System.Windows.Controls.Ribbon.RibbonToggleButton).Tag != null)
                 {
                     // EffectID follows the most recently checked toggle's Tag. Unchecking does not
                     // change it, so a fade checked after a colour effect replaces 3 or 4 here.
-                    EffectID = int.Parse((sender as Microsoft.Windows.Controls.Ribbon.RibbonToggleButton).Tag.ToString());
+                    EffectID = int.Parse((sender as System.Windows.Controls.Ribbon.RibbonToggleButton).Tag.ToString());
                 }
                 if ((bool)effToggleBt1.IsChecked)
                 {

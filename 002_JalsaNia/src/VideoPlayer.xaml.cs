@@ -456,7 +456,7 @@ namespace JalsaNia
             element.SetValue(Image.UseLayoutRoundingProperty, true);
             template.VisualTree = element;
             template.Triggers.Add(trg);
-            figuredStyle.Setters.Add(new Setter(Control.TemplateProperty, template));
+            figuredStyle.Setters.Add(new Setter(System.Windows.Controls.Control.TemplateProperty, template));
 
             // The style is stored once under the Thumb type key, so every Thumb in this window
             // picks it up implicitly. Calling this a second time does not add it again.

@@ -1,0 +1,21 @@
+using System.Windows;
+
+namespace JalsaNia
+{
+    /// <summary>
+    /// The start: keeps the first command-line argument for the windows, then SplashWindow opens,
+    /// checks the files and opens the main window when it closes.
+    /// </summary>
+    public partial class App : Application
+    {
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            string argument = e.Args.Length > 0 ? e.Args[0] : null;
+            // A file to add to the list, unless it is "/StartMinimized".
+            Properties["ArgumentsName"] = argument;
+            // The windows compare this with the literal "/StartMinimized" by reference, so the
+            // interned copy of the text is kept.
+            Properties["Arguments"] = argument == null ? null : string.Intern(argument);
+        }
+    }
+}
