@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using ViennaConv;
 using Xunit;
@@ -7,7 +8,7 @@ namespace ViennaTests
 {
     public class ConvertTests
     {
-        int Convert(string source, string output, string length, string start = "", string end = "")
+        static int Convert(string source, string output, string length, string start = "", string end = "")
         {
             var done = new ManualResetEventSlim();
             int id = 0;
@@ -26,12 +27,186 @@ namespace ViennaTests
             FFMPEG.VCodec = "mpeg4";
             FFMPEG.ACodec = "mp3";
             FFMPEG.Extension = ".avi";
+            FFMPEG.Resolution = "160x120";
+            FFMPEG.VBitrate = "500k";
+            FFMPEG.ABitrate = "128k";
             string output = Path.Combine(Media.Dir, "converted");
 
             int id = Convert(source, output, "00:00:03.000");
 
             Assert.Equal("mpeg4,mp3|3", Media.Probe(output + ".avi"));
+            Assert.Equal("160x120", Media.Size(output + ".avi"));
             Assert.Equal("100%", FFMPEG.FFPercent[id]);
+            // The output lines are still read after the end event.
+            string remain = null;
+            Media.Until(() => FFMPEG.FFRemain.TryGetValue(id, out remain) && Regex.IsMatch(remain, @"^\d{2}:\d{2}:\d{2}$"));
+        }
+
+        [Fact]
+        public void StartEncode_CutKeepsOnlyTheSpanBetweenStartAndEnd()
+        {
+            Media.Reset();
+            string source = Media.Clip("cut.mkv", 6);
+            string output = Path.Combine(Media.Dir, "cut-out");
+
+            int id = Convert(source, output, "00:00:06.000", "00:00:01", "00:00:03");
+
+            Assert.EndsWith("|2", Media.Probe(output + ".mkv"));
+            Assert.Equal(2, FFMPEG.FFProgressMax[id]);
+        }
+
+        [Fact]
+        public void StartEncode_WithoutLengthProbesTheSource()
+        {
+            Media.Reset();
+            string source = Media.Clip("probe.mkv", 3);
+            new FFMPEG().ffprobeInfo(source);
+            Assert.Equal("00:00:03", FFMPEG.InfoLenght);
+            Assert.True(FFMPEG.InfoKnow);
+
+            int id = Convert(source, Path.Combine(Media.Dir, "probed"), "");
+
+            Assert.Equal(3, FFMPEG.FFProgressMax[id]);
+            Assert.Equal("00:00:03", FFMPEG.FFConvertLenght2[id]);
+        }
+
+        [Fact]
+        public void StartEncode_OverwriteModesRefuseNumberOrDateTheName()
+        {
+            Media.Reset();
+            string source = Media.Clip("modes.mkv", 1);
+            string output = Path.Combine(Media.Dir, "modes-out");
+            File.WriteAllText(output + ".mkv", "keep");
+
+            FFMPEG.OutfileAccess = 0;
+            Convert(source, output, "00:00:01.000");
+            Assert.Equal("keep", File.ReadAllText(output + ".mkv"));
+
+            FFMPEG.OutfileAccess = 2;
+            Convert(source, output, "00:00:01.000");
+            Assert.EndsWith("|1", Media.Probe(output + "(1).mkv"));
+
+            FFMPEG.OutfileAccess = 3;
+            Convert(source, output, "00:00:01.000");
+            Assert.Single(Directory.GetFiles(Media.Dir, "modes-out_????-??-??_??-??-??.mkv"));
+        }
+
+        [Fact]
+        public void StartEncode_FadeAndGrayscaleBecomeOneFilterChain()
+        {
+            Media.Reset();
+            string source = Media.Clip("effects.mkv", 2);
+            FFMPEG.EffectFadeIn = "st=0:d=1";
+            FFMPEG.EffectBW = "hue=s=0";
+            string output = Path.Combine(Media.Dir, "effects-out");
+
+            Convert(source, output, "00:00:02.000");
+
+            // One "YAVG,SATMAX" line a frame: the first frame black, every frame without colour.
+            string[] frames = Media.Run("/usr/bin/ffprobe", "-v error -f lavfi -i \"movie=" + output + ".mkv,signalstats\" -show_entries frame_tags=lavfi.signalstats.YAVG,lavfi.signalstats.SATMAX -of csv=p=0").Trim().Split('\n');
+            Assert.True(double.Parse(frames[0].Split(',')[0], System.Globalization.CultureInfo.InvariantCulture) < 20, "the first frame is not faded: " + frames[0]);
+            Assert.All(frames, frame => Assert.Equal("0", frame.Split(',')[1]));
+        }
+
+        [Fact]
+        public void ErrorTableRow_RestartsTheJobWithItsOptions()
+        {
+            Media.Reset();
+            string source = Path.Combine(Media.Dir, "odd.mkv");
+            Media.Run("/usr/bin/ffmpeg", "-y -f lavfi -i testsrc=size=321x241 -t 1 -pix_fmt yuv420p -c:v ffv1 \"" + source + "\"");
+            FFMPEG.ErorCodeDatabase.ReadXml(Path.Combine(Media.Stubs, "../002_JalsaNia/Configs/FFMpeg/ErrorCodes.xml"));
+            FFMPEG.VCodec = "libx264";
+            FFMPEG.Extension = ".mp4";
+            var failed = new ManualResetEventSlim();
+            var retried = new ManualResetEventSlim();
+            int failedId = 0;
+            var ffmpeg = new FFMPEG();
+            ffmpeg.ErrorEvent += (s, e) => { failedId = (int)s; failed.Set(); };
+            ffmpeg.ConvertingEnd += (s, e) => { if (failed.IsSet && (int)s == FFMPEG.ErrorID[failedId]) retried.Set(); };
+
+            ffmpeg.StartEncode(source, Path.Combine(Media.Dir, "odd-out"), "00:00:01.000");
+            Media.Wait(failed);
+            Media.Wait(retried);
+
+            Assert.Contains("not divisible by 2", FFMPEG.ErrorCode[failedId]);
+            Assert.StartsWith("h264,320x240", Media.Run("/usr/bin/ffprobe", "-v error -show_entries stream=codec_name,width,height -of csv=p=0:s=x \"" + Path.Combine(Media.Dir, "odd-out.mp4") + "\"").Replace("x320", ",320"));
+        }
+
+        [Fact]
+        public void LogExport_WritesTheJobToLogPathWhenLoggingIsOn()
+        {
+            Media.Reset();
+            string source = Media.Clip("logged.mkv", 1);
+            FFMPEG.LogPath = Path.Combine(Media.Dir, "job.log");
+            FFMPEG.Logging = true;
+            try
+            {
+                Convert(source, Path.Combine(Media.Dir, "logged-out"), "00:00:01.000");
+            }
+            finally
+            {
+                FFMPEG.Logging = false;
+            }
+
+            string log = File.ReadAllText(FFMPEG.LogPath);
+            Assert.Contains("logged-out.mkv", log);
+            Assert.Contains("Elinditva", log);
+        }
+
+        [Fact]
+        public void MediaJoin_JoinsVideosAndAudioFiles()
+        {
+            Media.Reset();
+            var done = new ManualResetEventSlim();
+            var ffmpeg = new FFMPEG();
+            ffmpeg.ConvertingEnd += (s, e) => done.Set();
+
+            FFMPEG.MediaJoinList = new System.Collections.Generic.List<string> { Media.Clip("part1.mkv", 1), Media.Clip("part2.mkv", 2) };
+            ffmpeg.MediaJoin(Path.Combine(Media.Dir, "joined.mkv"), false);
+            Media.Wait(done);
+            Assert.Equal("h264,vorbis|3", Media.Probe(Path.Combine(Media.Dir, "joined.mkv")));
+
+            done.Reset();
+            FFMPEG.MediaJoinList = new System.Collections.Generic.List<string> { Media.Clip("tone1.mp3", 1, false), Media.Clip("tone2.mp3", 2, false) };
+            ffmpeg.MediaJoin(Path.Combine(Media.Dir, "joined.mp3"), true);
+            Media.Wait(done);
+            Assert.Equal("mp3|3", Media.Probe(Path.Combine(Media.Dir, "joined.mp3")));
+        }
+
+        [Fact]
+        public void SuspendExitProcess_PausesAndResumesTheEncoder()
+        {
+            Media.Reset();
+            string source = Media.Clip("pause.mkv", 20);
+            FFMPEG.VCodec = "libx264";
+            FFMPEG.presets = "veryslow";
+            var done = new ManualResetEventSlim();
+            var ffmpeg = new FFMPEG();
+            ffmpeg.ConvertingEnd += (s, e) => done.Set();
+            try
+            {
+                ffmpeg.StartEncode(source, Path.Combine(Media.Dir, "paused"), "00:00:20.000");
+                int id = FFMPEG.ConvertID;
+
+                SuspendExitProcess.SuspendProcess(id);
+                Thread.Sleep(300);
+                Assert.Equal("T", State(id));
+
+                SuspendExitProcess.ResumeProcess(id);
+                Thread.Sleep(300);
+                Assert.NotEqual("T", State(id));
+                Media.Wait(done, 120);
+            }
+            finally
+            {
+                FFMPEG.presets = "";
+            }
+        }
+
+        static string State(int pid)
+        {
+            string stat = File.ReadAllText("/proc/" + pid + "/stat");
+            return stat.Substring(stat.LastIndexOf(')') + 2, 1);
         }
     }
 }

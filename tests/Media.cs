@@ -76,6 +76,23 @@ namespace ViennaTests
             return codecs + "|" + Math.Round(double.Parse(duration, System.Globalization.CultureInfo.InvariantCulture));
         }
 
+        /// <summary>"WIDTHxHEIGHT" of a file's picture.</summary>
+        public static string Size(string path)
+        {
+            return Run("/usr/bin/ffprobe", "-v error -select_streams v -show_entries stream=width,height -of csv=p=0:s=x \"" + path + "\"").Trim();
+        }
+
+        /// <summary>Waits until a condition that the job's output threads make true holds.</summary>
+        public static void Until(Func<bool> condition, int seconds = 30)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(watch.Elapsed.TotalSeconds < seconds, "the condition did not come true in time");
+                Thread.Sleep(100);
+            }
+        }
+
         /// <summary>Waits for an event that a job raises on another thread.</summary>
         public static void Wait(ManualResetEventSlim done, int seconds = 60)
         {

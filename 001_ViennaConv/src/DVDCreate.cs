@@ -247,6 +247,8 @@ namespace ViennaConv
             tocprocess.StartInfo.FileName = DVDAuthorPath;
             tocprocess.StartInfo.WorkingDirectory = Path.GetDirectoryName(DVDAuthorPath);
             tocprocess.StartInfo.Arguments = "-o " + macska + DVDFiles + macska + " -T";
+            // The table of contents takes its standard from the environment, not from --video.
+            tocprocess.StartInfo.EnvironmentVariables["VIDEO_FORMAT"] = DvdStandard;
             tocprocess.StartInfo.CreateNoWindow = true;
             tocprocess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             tocprocess.StartInfo.UseShellExecute = false;
