@@ -1828,9 +1828,9 @@ namespace ViennaConv
             string selection = "";
             if (videoInput == "selection")
             {
-                // The "selection" input is a fixed 640x480 region whose top-left corner is at x
-                // 100, y 200.
-                selection = " -offset_x 100 -offset_y 200 -video_size 640x480";
+                // The "selection" input is the screen area set in SelectionOffsetX/Y and
+                // SelectionSize, by default 640x480 with its top-left corner at x 100, y 200.
+                selection = " -offset_x " + SelectionOffsetX + " -offset_y " + SelectionOffsetY + " -video_size " + SelectionSize;
             }
 
             TempFolderCreate();
@@ -1870,6 +1870,9 @@ namespace ViennaConv
         }
 
         public static int VideoRecID = 0;
+        public static string SelectionOffsetX = "100";
+        public static string SelectionOffsetY = "200";
+        public static string SelectionSize = "640x480";
 
     }
 }

@@ -647,9 +647,43 @@ namespace JalsaNia {
             DVDWriteCat.Command = null;
         }
 
+        /// <summary>
+        /// Makes a DVD of the selected (or first) file: an ISO image at the chosen path, or the
+        /// disc in the chosen drive at the chosen write speed.
+        /// </summary>
         private void StartDVDCreate_Click(object sender, RoutedEventArgs e)
         {
-            
+            ListViewItemsData row = ListviewObject ?? listView1.Items.Cast<ListViewItemsData>().FirstOrDefault();
+            if (row == null || Convert.ToString(DVDPath.Content) == "")
+            {
+                return;
+            }
+            RibbonGallery standard = (RibbonGallery)DVDVideoRes.Items[0];
+            DVDCreate.DvdStandard = Convert.ToString(standard.SelectedValue);
+            DVDCreate.BurnDVD = DVDWrite.IsEnabled;
+            DVDCreate.Target = DVDPath.Content.ToString();
+            if (DVDWriteCat.SelectedValue != null)
+            {
+                DVDCreate.WriteSpeed = int.Parse(DVDWriteCat.SelectedValue.ToString());
+            }
+            DVDCreate.HideCMD = FFMPEG.HideCMD;
+            DVDCreate.Progress = null;
+            new DVDCreate().DVDEncoding(row.SourceFilePath, temp + "vienna-encoder\\" + row.ItemsName + ".vob");
+            row.StatusIcon = "pack://application:,,,/ViennaResources;Component/Images/status_wait.png";
+            System.Windows.Threading.DispatcherTimer dvdTimer = new System.Windows.Threading.DispatcherTimer();
+            dvdTimer.Interval = new TimeSpan(0, 0, 1);
+            dvdTimer.Tick += (s, a) =>
+            {
+                row.ListOutTimeLbl = DVDCreate.dvdLenght;
+                row.ListOutFileSizeLbl = DVDCreate.DvdFileSize;
+                if (DVDCreate.Progress == "100%")
+                {
+                    dvdTimer.Stop();
+                    row.StatusIcon = DoneIcon;
+                    ErrorMessages(DVDCreate.Target, "DVD Kész!", 20);
+                }
+            };
+            dvdTimer.Start();
         }
         /// <summary>
         /// Fájlméret kiszámítása

@@ -21,6 +21,11 @@ namespace JalsaNia
         #region Ribbon
         private void VideoTabComboboxs_SelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
+            // The colour space and frame rate galleries keep the encoder value in their own Tag.
+            if ((sender == ColorspaceSet || sender == FPSSet) && e.NewValue is RibbonGalleryItem)
+            {
+                ((RibbonGallery)sender).Tag = ((RibbonGalleryItem)e.NewValue).Tag;
+            }
             if (LoadedWindow == true)
             {
                 try

@@ -438,7 +438,7 @@ namespace JalsaNia
 
         private void LangItem_Click(object sender, RoutedEventArgs e)
         {
-            SetLanguage.ChangeLanguage("HUN");
+            SetLanguage.ChangeLanguage((sender as RibbonApplicationMenuItem).Tag.ToString());
             RecentFilesLabel.Text = SetLanguage.Strings.RecentFilesText;
         }
 
@@ -703,7 +703,7 @@ System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
                 // long as the state is not reset. The setting is read only once, at load.
                 NativeMethods.SetThreadExecutionState(NativeMethods.ES_CONTINUOUS | NativeMethods.ES_SYSTEM_REQUIRED);
             }
-            SortBy = ini.IniReadValue("Settings", "SortBy");
+            SortBy = ini.IniReadValue("Settings", "Sort");
         }
 
         public void CodecsListLoad()

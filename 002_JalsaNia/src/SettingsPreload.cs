@@ -516,6 +516,141 @@ namespace JalsaNia
         #endregion
 
         /// <summary>
+        /// The current settings as an element called name: CustomSettings for lastpreset.xml and
+        /// the export, PresetList for presets.xml.
+        /// </summary>
+        public static XElement SettingsElement(string name, Image PresetIcon, string presetstext)
+        {
+            XElement root = new XElement(name);
+            root.Add(new XElement("PresetName", presetstext));
+            // The icon is saved from Tag, not Source. Tag must be set whenever Source is, or
+            // ToString throws.
+            if (PresetIcon.Source != null)
+            {
+                root.Add(new XElement("PresetIcon", PresetIcon.Tag.ToString()));
+            }
+            root.Add(new XElement("Vcodecs",
+                new XAttribute("Value", ViennaConv.FFMPEG.VCodec),
+                VcodecsName));
+            root.Add(new XElement("Acodecs",
+                new XAttribute("Value", ViennaConv.FFMPEG.ACodec),
+                AcodecsName));
+            root.Add(new XElement("Container",
+                                new XAttribute("Value", ViennaConv.FFMPEG.Extension),
+                                ContainerName));
+            root.Add(new XElement("Resolution",
+                                new XAttribute("Value", ViennaConv.FFMPEG.Resolution),
+                                ResolutionName));
+            root.Add(new XElement("VBitrate",
+                                new XAttribute("Value", ViennaConv.FFMPEG.VBitrate),
+                                VBitrateName));
+            root.Add(new XElement("ABitrate",
+                                new XAttribute("Value", ViennaConv.FFMPEG.ABitrate),
+                                ABitrateName));
+            // The element name AscpetRatio is spelled the same way in both loaders. Renaming
+            // it here breaks reading older and newer files alike.
+            root.Add(new XElement("AscpetRatio", ViennaConv.FFMPEG.videoaspect));
+            root.Add(new XElement("ASample",
+                                new XAttribute("Value", ViennaConv.FFMPEG.Asample),
+                                ASampleName));
+            root.Add(new XElement("AChannel",
+                                new XAttribute("Value", ViennaConv.FFMPEG.AChannels),
+                                AChannelName));
+            // A null value is written as an empty Value attribute because XAttribute rejects
+            // null. Subtitle, Colorspace and FPS therefore always exist in the file, and the
+            // loaders' SelectSingleNode(".../@Value").Value finds them.
+            if (ViennaConv.FFMPEG.subtitle != null)
+            {
+                root.Add(new XElement("Subtitle",
+                                    new XAttribute("Value", ViennaConv.FFMPEG.subtitle),
+                                    SubtitleName));
+            }
+            if (ViennaConv.FFMPEG.subtitle == null)
+            {
+                root.Add(new XElement("Subtitle",
+                                    new XAttribute("Value", ""),
+                                    SubtitleName));
+            }
+            if (ViennaConv.FFMPEG.colorspace != null)
+            {
+                root.Add(new XElement("Colorspace",
+                                    new XAttribute("Value", ViennaConv.FFMPEG.colorspace),
+                                    ColorspaceName));
+            }
+            if (ViennaConv.FFMPEG.colorspace == null)
+            {
+                root.Add(new XElement("Colorspace",
+                                    new XAttribute("Value", ""),
+                                    ColorspaceName));
+            }
+            if (ViennaConv.FFMPEG.fps != null)
+            {
+                root.Add(new XElement("FPS",
+                                    new XAttribute("Value", ViennaConv.FFMPEG.fps),
+                                    FPSName));
+            }
+            if (ViennaConv.FFMPEG.fps == null)
+            {
+                root.Add(new XElement("FPS",
+                                    new XAttribute("Value", ""),
+                                    FPSName));
+            }
+            // Booleans are written as lowercase "true"/"false", which bool.Parse accepts when
+            // the preset is loaded again.
+            if (ViennaConv.FFMPEG.copyvideocodecs == true)
+            {
+                root.Add(new XElement("CopyVCodecs", "true"));
+            }
+            else
+            {
+                root.Add(new XElement("CopyVCodecs", "false"));
+            }
+            if (ViennaConv.FFMPEG.copyaudiocodecs == true)
+            {
+                root.Add(new XElement("CopyACodecs", "true"));
+            }
+            else
+            {
+                root.Add(new XElement("CopyACodecs", "false"));
+            }
+            if (ViennaConv.FFMPEG.disable_video == true)
+            {
+                root.Add(new XElement("OnlyAudio", "true"));
+            }
+            else
+            {
+                root.Add(new XElement("OnlyAudio", "false"));
+            }
+            if (ViennaConv.FFMPEG.disable_audio == true)
+            {
+                root.Add(new XElement("DisableAudio", "true"));
+            }
+            else
+            {
+                root.Add(new XElement("DisableAudio", "false"));
+            }
+            if (ViennaConv.FFMPEG.idv3 == true)
+            {
+                root.Add(new XElement("IDv3", "true"));
+            }
+            else
+            {
+                root.Add(new XElement("IDv3", "false"));
+            }
+            // The sentinel "0x0 " has a trailing space and must match exactly. Any other
+            // aspect text is stored as the custom resolution, otherwise "false".
+            if (ViennaConv.FFMPEG.videoaspect != "0x0 ")
+            {
+                root.Add(new XElement("CustomResolution", ViennaConv.FFMPEG.videoaspect));
+            }
+            else
+            {
+                root.Add(new XElement("CustomResolution", "false"));
+            }
+            return root;
+        }
+
+        /// <summary>
         /// Stores the current settings as the last preset and stops running ffmpeg processes.
         /// </summary>
         public static void LastPresetSave(Image PresetIcon, string presetstext)
@@ -541,132 +676,7 @@ namespace JalsaNia
 
                 XDocument element = XDocument.Load(RootPath + "\\Configs\\lastpreset.xml");
 
-                XElement root = new XElement("CustomSettings");
-                root.Add(new XElement("PresetName", presetstext));
-                // The icon is saved from Tag, not Source. Tag must be set whenever Source is, or
-                // ToString throws.
-                if (PresetIcon.Source != null)
-                {
-                    root.Add(new XElement("PresetIcon", PresetIcon.Tag.ToString()));
-                }
-                root.Add(new XElement("Vcodecs",
-                    new XAttribute("Value", ViennaConv.FFMPEG.VCodec),
-                    VcodecsName));
-                root.Add(new XElement("Acodecs",
-                    new XAttribute("Value", ViennaConv.FFMPEG.ACodec),
-                    AcodecsName));
-                root.Add(new XElement("Container",
-                                    new XAttribute("Value", ViennaConv.FFMPEG.Extension),
-                                    ContainerName));
-                root.Add(new XElement("Resolution",
-                                    new XAttribute("Value", ViennaConv.FFMPEG.Resolution),
-                                    ResolutionName));
-                root.Add(new XElement("VBitrate",
-                                    new XAttribute("Value", ViennaConv.FFMPEG.VBitrate),
-                                    VBitrateName));
-                root.Add(new XElement("ABitrate",
-                                    new XAttribute("Value", ViennaConv.FFMPEG.ABitrate),
-                                    ABitrateName));
-                // The element name AscpetRatio is spelled the same way in both loaders. Renaming
-                // it here breaks reading older and newer files alike.
-                root.Add(new XElement("AscpetRatio", ViennaConv.FFMPEG.videoaspect));
-                root.Add(new XElement("ASample",
-                                    new XAttribute("Value", ViennaConv.FFMPEG.Asample),
-                                    ASampleName));
-                root.Add(new XElement("AChannel",
-                                    new XAttribute("Value", ViennaConv.FFMPEG.AChannels),
-                                    AChannelName));
-                // A null value is written as an empty Value attribute because XAttribute rejects
-                // null. Subtitle, Colorspace and FPS therefore always exist in the file, and the
-                // loaders' SelectSingleNode(".../@Value").Value finds them.
-                if (ViennaConv.FFMPEG.subtitle != null)
-                {
-                    root.Add(new XElement("Subtitle",
-                                        new XAttribute("Value", ViennaConv.FFMPEG.subtitle),
-                                        SubtitleName));
-                }
-                if (ViennaConv.FFMPEG.subtitle == null)
-                {
-                    root.Add(new XElement("Subtitle",
-                                        new XAttribute("Value", ""),
-                                        SubtitleName));
-                }
-                if (ViennaConv.FFMPEG.colorspace != null)
-                {
-                    root.Add(new XElement("Colorspace",
-                                        new XAttribute("Value", ViennaConv.FFMPEG.colorspace),
-                                        ColorspaceName));
-                }
-                if (ViennaConv.FFMPEG.colorspace == null)
-                {
-                    root.Add(new XElement("Colorspace",
-                                        new XAttribute("Value", ""),
-                                        ColorspaceName));
-                }
-                if (ViennaConv.FFMPEG.fps != null)
-                {
-                    root.Add(new XElement("FPS",
-                                        new XAttribute("Value", ViennaConv.FFMPEG.fps),
-                                        FPSName));
-                }
-                if (ViennaConv.FFMPEG.fps == null)
-                {
-                    root.Add(new XElement("FPS",
-                                        new XAttribute("Value", ""),
-                                        FPSName));
-                }
-                // Booleans are written as lowercase "true"/"false", which bool.Parse accepts when
-                // the preset is loaded again.
-                if (ViennaConv.FFMPEG.copyvideocodecs == true)
-                {
-                    root.Add(new XElement("CopyVCodecs", "true"));
-                }
-                else
-                {
-                    root.Add(new XElement("CopyVCodecs", "false"));
-                }
-                if (ViennaConv.FFMPEG.copyaudiocodecs == true)
-                {
-                    root.Add(new XElement("CopyACodecs", "true"));
-                }
-                else
-                {
-                    root.Add(new XElement("CopyACodecs", "false"));
-                }
-                if (ViennaConv.FFMPEG.disable_video == true)
-                {
-                    root.Add(new XElement("OnlyAudio", "true"));
-                }
-                else
-                {
-                    root.Add(new XElement("OnlyAudio", "false"));
-                }
-                if (ViennaConv.FFMPEG.disable_audio == true)
-                {
-                    root.Add(new XElement("DisableAudio", "true"));
-                }
-                else
-                {
-                    root.Add(new XElement("DisableAudio", "false"));
-                }
-                if (ViennaConv.FFMPEG.idv3 == true)
-                {
-                    root.Add(new XElement("IDv3", "true"));
-                }
-                else
-                {
-                    root.Add(new XElement("IDv3", "false"));
-                }
-                // The sentinel "0x0 " has a trailing space and must match exactly. Any other
-                // aspect text is stored as the custom resolution, otherwise "false".
-                if (ViennaConv.FFMPEG.videoaspect != "0x0 ")
-                {
-                    root.Add(new XElement("CustomResolution", ViennaConv.FFMPEG.videoaspect));
-                }
-                else
-                {
-                    root.Add(new XElement("CustomResolution", "false"));
-                }
+                XElement root = SettingsElement("CustomSettings", PresetIcon, presetstext);
 
                 element.Element("FFMpegPresets").Add(root);
                 element.Save(RootPath + "\\Configs\\lastpreset.xml");
