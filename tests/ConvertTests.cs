@@ -92,6 +92,28 @@ namespace ViennaTests
         }
 
         [Fact]
+        public void StartEncode_CopiesTheCodecsOrDropsThePicture()
+        {
+            Media.Reset();
+            string source = Media.Clip("copy.mkv", 2);
+            FFMPEG.copyvideocodecs = FFMPEG.copyaudiocodecs = true;
+            try
+            {
+                Convert(source, Path.Combine(Media.Dir, "copied"), "00:00:02.000");
+            }
+            finally
+            {
+                FFMPEG.copyvideocodecs = FFMPEG.copyaudiocodecs = false;
+            }
+            Assert.Equal("h264,vorbis|2", Media.Probe(Path.Combine(Media.Dir, "copied.mkv")));
+
+            FFMPEG.disable_video = true;
+            FFMPEG.Extension = ".mp3";
+            Convert(source, Path.Combine(Media.Dir, "sound"), "00:00:02.000");
+            Assert.Equal("mp3|2", Media.Probe(Path.Combine(Media.Dir, "sound.mp3")));
+        }
+
+        [Fact]
         public void StartEncode_FadeAndGrayscaleBecomeOneFilterChain()
         {
             Media.Reset();
@@ -158,13 +180,16 @@ namespace ViennaTests
         {
             Media.Reset();
             var done = new ManualResetEventSlim();
+            int id = 0;
             var ffmpeg = new FFMPEG();
-            ffmpeg.ConvertingEnd += (s, e) => done.Set();
+            ffmpeg.ConvertingEnd += (s, e) => { id = (int)s; done.Set(); };
 
             FFMPEG.MediaJoinList = new System.Collections.Generic.List<string> { Media.Clip("part1.mkv", 1), Media.Clip("part2.mkv", 2) };
             ffmpeg.MediaJoin(Path.Combine(Media.Dir, "joined.mkv"), false);
             Media.Wait(done);
             Assert.Equal("h264,vorbis|3", Media.Probe(Path.Combine(Media.Dir, "joined.mkv")));
+            // The progress target is the sum of the probed lengths.
+            Assert.Equal(3, FFMPEG.FFProgressMax[id]);
 
             done.Reset();
             FFMPEG.MediaJoinList = new System.Collections.Generic.List<string> { Media.Clip("tone1.mp3", 1, false), Media.Clip("tone2.mp3", 2, false) };

@@ -772,7 +772,7 @@ namespace ViennaConv
             //Audió kodek másolása, kodek apbeállitások nélkül
             if (copyaudiocodecs == true)
             {
-                copyAud = "-a:c copy ";
+                copyAud = "-c:a copy ";
                 ACodec1 = "";
             }
             else
