@@ -363,9 +363,10 @@ namespace JalsaNia
             Func<ListViewItemsData, IComparable> key;
             switch (SortBy)
             {
-                case "Date": key = row => DateTime.Parse(row.ItemModify); break;
+                // Web addresses have no file date or size: they sort first.
+                case "Date": key = row => row.ItemModify != null ? DateTime.Parse(row.ItemModify) : DateTime.MinValue; break;
                 case "Time": key = row => row.OutTime; break;
-                case "Size": key = row => double.Parse(row.ListFileSizeLbl2.Split(' ')[0]); break;
+                case "Size": key = row => row.ListFileSizeLbl2 != null ? double.Parse(row.ListFileSizeLbl2.Split(' ')[0]) : 0; break;
                 case "Name": key = row => row.ItemsName; break;
                 default: return;
             }

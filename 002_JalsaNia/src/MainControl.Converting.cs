@@ -7,6 +7,7 @@ using System.Windows.Controls.Ribbon;
 using System.Windows.Threading;
 using JalsaNia.Control;
 using ViennaConv;
+using ViennaEncoderYoutube;
 
 namespace JalsaNia
 {
@@ -27,12 +28,12 @@ namespace JalsaNia
         /// </summary>
         private void Converting()
         {
+            Youtube.HideCMD = FFMPEG.HideCMD = ini.IniReadValue("Settings", "HideCMD") != "false";
             if (DownloadTab.IsSelected)
             {
                 MediaDownload();
                 return;
             }
-            FFMPEG.HideCMD = ini.IniReadValue("Settings", "HideCMD") != "false";
             FFMPEG.Logging = ini.IniReadValue("Settings", "Debug") == "true";
             FFMPEG.LogPath = ErrorLOGpath + "\\Vienna_Encoder_Log_" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm") + ".txt";
             int threads;
