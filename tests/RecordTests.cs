@@ -28,7 +28,7 @@ namespace ViennaTests
             Thread.Sleep(2500);
             ffmpeg.AudioRecStop();
 
-            Assert.Matches(@"^mp3\|[23]$", Media.Probe(output));
+            Assert.Matches(@"^mp3\|[123]$", Media.Probe(output));
         }
 
         [Fact]

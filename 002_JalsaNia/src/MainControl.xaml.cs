@@ -34,9 +34,9 @@ namespace JalsaNia
         {
             if (Application.Current.Properties["ArgumentsName"] != null)
             {
-                // "/StartMinimized" is a launch switch, not a file. Any other single argument is
-                // handed to AddFiles as one path.
-                if (Application.Current.Properties["ArgumentsName"].ToString() != "/StartMinimized")
+                // "/StartMinimized" and the jump list's "/open" and "/convert" are launch switches,
+                // not files. Any other single argument is handed to AddFiles as one path.
+                if (!new[] { "/StartMinimized", "/open", "/convert" }.Contains(Application.Current.Properties["ArgumentsName"].ToString()))
                 {
                     String[] Filenames;
                     Filenames = new String[] { Application.Current.Properties["ArgumentsName"].ToString() };
@@ -183,6 +183,16 @@ namespace JalsaNia
                 Updates.YTDownloadProgress += new EventHandler(YTDownloadProgress);
             }
             SettingsPreload.VideoDownloaderFormats = "";
+
+            CreateJumpList();
+            if (Convert.ToString(Application.Current.Properties["ArgumentsName"]) == "/open")
+            {
+                OpenFiles();
+            }
+            if (Convert.ToString(Application.Current.Properties["ArgumentsName"]) == "/convert")
+            {
+                ConvertButton_Click(ConvertButton, null);
+            }
         }
 
         private void YTDownloadEnd(object s, EventArgs e)
