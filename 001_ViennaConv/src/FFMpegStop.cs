@@ -47,7 +47,9 @@ namespace ViennaConv
             }
             Recordings.Remove(pid);
 
-            // Our own process ignores the Ctrl+C while it shares the recorder's console.
+            // A process can be attached to one console only. Our own process ignores the Ctrl+C
+            // while it shares the recorder's console.
+            FreeConsole();
             if (AttachConsole(pid))
             {
                 SetConsoleCtrlHandler(IntPtr.Zero, true);
