@@ -34,7 +34,9 @@ namespace JalsaNia
 
         private static void Select(RibbonGallery gallery, int index)
         {
-            gallery.SelectedItem = ((RibbonGalleryCategory)gallery.Items[0]).Items[index];
+            RibbonGalleryItem item = (RibbonGalleryItem)((RibbonGalleryCategory)gallery.Items[0]).Items[index];
+            gallery.SelectedItem = item;
+            gallery.SelectedValue = item.Tag;
         }
 
         private static FrameworkElementFactory Bound(Type type, DependencyProperty property, string path)
@@ -128,8 +130,8 @@ namespace JalsaNia
             ribbonVidBitrate.Label = "Videó bitráta";
             Fill(VBitrateList, "500 kbps", "500k", "1000 kbps", "1000k", "1500 kbps", "1500k", "2000 kbps", "2000k", "2500 kbps", "2500k",
                 "3000 kbps", "3000k", "4000 kbps", "4000k", "5000 kbps", "5000k", "8000 kbps", "8000k");
+            // No Tag until a value is typed, so an empty saved bitrate does not select it.
             CustomVBitrate.Content = "Egyéni...";
-            CustomVBitrate.Tag = "";
             ACCombobox.Label = "Hang kodek";
             ABCombobox.Label = "Hang bitráta";
             ABitrateList.Header = "CBR";
