@@ -681,14 +681,7 @@ namespace JalsaNia
                 element.Element("FFMpegPresets").Add(root);
                 element.Save(RootPath + "\\Configs\\lastpreset.xml");
 
-                Process[] p = Process.GetProcesses();
-                foreach (Process p2 in p)
-                {
-                    if (p2.ProcessName == "ffmpeg")
-                    {
-                        p2.Kill();
-                    }
-                }
+                ViennaConv.FFMpegStop.StopAllFFMPEG();
                 ViennaConv.FFMPEG.Close();
             }
         }
