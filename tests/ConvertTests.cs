@@ -155,7 +155,7 @@ namespace ViennaTests
         }
 
         [Fact]
-        public void LogExport_WritesTheJobToLogPathWhenLoggingIsOn()
+        public void LogExport_WritesEachJobWithItsLastOutputLines()
         {
             Media.Reset();
             string source = Media.Clip("logged.mkv", 1);
@@ -163,7 +163,8 @@ namespace ViennaTests
             FFMPEG.Logging = true;
             try
             {
-                Convert(source, Path.Combine(Media.Dir, "logged-out"), "00:00:01.000");
+                Convert(source, Path.Combine(Media.Dir, "logged-1"), "00:00:01.000");
+                Convert(source, Path.Combine(Media.Dir, "logged-2"), "00:00:01.000");
             }
             finally
             {
@@ -171,8 +172,10 @@ namespace ViennaTests
             }
 
             string log = File.ReadAllText(FFMPEG.LogPath);
-            Assert.Contains("logged-out.mkv", log);
-            Assert.Contains("Elinditva", log);
+            Assert.Contains("logged-1.mkv", log);
+            Assert.Contains("logged-2.mkv", log);
+            // ffmpeg's closing summary comes among its last lines.
+            Assert.Equal(2, Regex.Matches(log, "muxing overhead").Count);
         }
 
         [Fact]

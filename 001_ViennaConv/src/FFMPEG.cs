@@ -1301,6 +1301,11 @@ namespace ViennaConv
                 if (EmptyList == true && Directory.Exists(temp + "\\vienna-encoder"))
                 {
                     string ffvalues = FFMpegDict[p.Id].Last();
+                    // The output lines are read slowly (200 ms each), so the log waits for their end.
+                    if (Logging)
+                    {
+                        p.WaitForExit();
+                    }
                     LogExport(p.Id);
                     if (Directory.Exists(temp + "\\vienna-encoder") && DeleteTMP == true)
                     {

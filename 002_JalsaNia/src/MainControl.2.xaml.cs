@@ -72,9 +72,11 @@ namespace JalsaNia
 
 
                 // The controls and labels are refreshed after the import so the ribbon shows the
-                // loaded preset values.
+                // loaded preset values; the selection handlers stay off meanwhile, as in presetsAdd.
+                LoadedWindow = false;
                 ControlLoad();
                 CodecsLabels();
+                LoadedWindow = true;
                 if (SettingsPreload.PresetName != null)
                     presetsText.Content = SettingsPreload.PresetName;
 
@@ -607,7 +609,7 @@ namespace JalsaNia
         {
             // Each key is read from the ini file again on every comparison; a key that is missing
             // or empty leaves the current encoder value unchanged.
-            if (ini.IniReadValue("x264_x265", "x264Presets") != "" && ini.IniReadValue("x264_x265", "x264Presets") != null)
+            if (ini.IniReadValue("x264_x265", "x264Presets") != "" && ini.IniReadValue("x264_x265", "x264Presets") != null && ini.IniReadValue("x264_x265", "x264Presets") != "none")
             {
                 FFMPEG.presets = ini.IniReadValue("x264_x265", "x264Presets");
             }

@@ -148,11 +148,8 @@ namespace JalsaNia
             {
                 ControlsWrite();
                 XElement preset = SettingsPreload.SettingsElement("PresetList", SelectedPresetIcon, frm.textBox1.Text);
-                if (preset.Element("PresetIcon") == null)
-                {
-                    // The presets window shows an icon for every preset.
-                    preset.Add(new XElement("PresetIcon", "\\Configs\\Icons\\" + (FFMPEG.disable_video ? "audio" : "video") + ".png"));
-                }
+                // The settings window lists the presets of type Custom for removal.
+                preset.Element("PresetName").Add(new XAttribute("Type", "Custom"));
                 preset.Add(new XElement("Favourite", "false"));
                 XDocument presets = XDocument.Load(RootPath + "\\Configs\\presets.xml");
                 presets.Root.Add(preset);
@@ -269,6 +266,7 @@ namespace JalsaNia
             if (size != "")
             {
                 screenCustomBt.Tag = size;
+                ResolutionSel.SelectedValue = size;
                 screenCustomBt.Content = size;
                 FFMPEG.Resolution = size;
             }
@@ -289,10 +287,16 @@ namespace JalsaNia
             if (kbps != "")
             {
                 CustomVBitrate.Tag = kbps + "k";
+                VBitrateSel.SelectedValue = kbps + "k";
                 CustomVBitrate.Content = kbps + " kbps";
                 FFMPEG.VBitrate = kbps + "k";
                 SettingsPreload.VBitrateName = kbps + " kbps";
                 CodecsLabels();
+            }
+            else
+            {
+                // Back to 2500 kbps, the listed bitrate of the shipped settings.
+                Select(VBitrateSel, 4);
             }
         }
 
@@ -337,7 +341,11 @@ namespace JalsaNia
             if (asceptwBt.IsChecked != true && asceptsBt.IsChecked != true && asceptcusBt.IsChecked != true)
             {
                 screenCustomBt.Tag = "0x0 ";
-                FFMPEG.videoaspect = "0x0 ";
+                // While settings load, the loaded aspect stands: ControlLoad unchecks 16:9 before it checks 4:3.
+                if (LoadedWindow == true)
+                {
+                    FFMPEG.videoaspect = "0x0 ";
+                }
             }
         }
 

@@ -85,7 +85,8 @@ namespace JalsaNia
             FFMPEG.Brightness = row.Brightness_value;
             FFMPEG.Contrast = row.Contrast_value;
             FFMPEG.Saturation = row.Saturation_value;
-            FFMPEG.vidRotate = row.RotateValue.ToString();
+            // The editor numbers 180° as 2 and -90° as 3; the encoder the other way round.
+            FFMPEG.vidRotate = row.RotateValue == 2 ? "3" : row.RotateValue == 3 ? "2" : row.RotateValue.ToString();
             FFMPEG.AudioPath = row.MusicFilePath ?? "";
             FFMPEG.vDelay = row.VieoDelay ?? "";
             FFMPEG.subtitle = row.subtitleTb ?? "";

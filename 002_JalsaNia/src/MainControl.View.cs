@@ -258,6 +258,8 @@ namespace JalsaNia
             TargetBrowseBt.Content = "Tallózás...";
             amdAMF_bt.ToolTip = "AMD AMF";
             presetsButton.Content = "Előbeállítások";
+            // No preset chosen yet; closing saves this name.
+            presetsText.Content = "";
             ConvertBtText.Text = "Konvertálás";
             WarningMainInfo.Text = "Hibát találtam!";
             startText.Text = "Kattints vagy húzzd ide a videó, zenefájlokat.";

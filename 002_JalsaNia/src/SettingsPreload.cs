@@ -524,10 +524,15 @@ namespace JalsaNia
             XElement root = new XElement(name);
             root.Add(new XElement("PresetName", presetstext));
             // The icon is saved from Tag, not Source. Tag must be set whenever Source is, or
-            // ToString throws.
+            // ToString throws. Without one, the default icon of audio or video is saved, as the
+            // loaders read PresetIcon in every file.
             if (PresetIcon.Source != null)
             {
                 root.Add(new XElement("PresetIcon", PresetIcon.Tag.ToString()));
+            }
+            else
+            {
+                root.Add(new XElement("PresetIcon", "\\Configs\\Icons\\" + (ViennaConv.FFMPEG.disable_video ? "audio" : "video") + ".png"));
             }
             root.Add(new XElement("Vcodecs",
                 new XAttribute("Value", ViennaConv.FFMPEG.VCodec),

@@ -625,7 +625,11 @@ namespace JalsaNia
             // Only written when a thread count is selected, so an empty list keeps the old value.
             if (threadsCb.SelectedItem != null)
             {
-                ini.IniWriteValue("Settings", "Threads", threadsCb.SelectedValue.ToString());
+                ini.IniWriteValue("Settings", "Threads", ((ComboBoxItem)threadsCb.SelectedItem).Content.ToString());
+            }
+            if (tuneCb.SelectedItem != null)
+            {
+                ini.IniWriteValue("Settings", "Tuning", tuneCb.SelectedItem.ToString());
             }
             if (UseCabac.IsChecked == true)
             {
@@ -1137,6 +1141,7 @@ namespace JalsaNia
             {
                 CodCRFLb.Content = trackBar1.Value.ToString();
             }
+            ini.IniWriteValue("x264_x265", "x264crf", CodCRFLb.Content.ToString());
         }
 
         void x264ProfileCb_SelectionChanged(object sender, SelectionChangedEventArgs e)
