@@ -32,30 +32,32 @@ namespace ViennaTests
         }
 
         [Fact]
-        public void ScreenRecord_RecordsTheDesktopOrTheSelection()
+        public void ScreenRecord_RecordsTheSelectionSilentThenTheDesktopWithSound()
         {
             Media.Reset();
             FFMPEG.ffmpegPath = Path.Combine(Media.Stubs, "ffmpeg-capture");
-            FFMPEG.VideoRecCodecs = "mpeg4";
             var ffmpeg = new FFMPEG();
-            string desktop = Path.Combine(Media.Dir, "desktop.mkv");
             string selection = Path.Combine(Media.Dir, "selection.mkv");
+            string desktop = Path.Combine(Media.Dir, "desktop.mkv");
 
-            ffmpeg.ScreenRecord(desktop, "desktop", "Microphone (Stand-in Audio)", "25");
-            Thread.Sleep(2000);
-            ffmpeg.VideoRecStop();
+            // The ribbon's H.265 item, no sound chosen.
+            FFMPEG.VideoRecCodecs = "libx265";
             FFMPEG.VideoRecAudioDisable = true;
             ffmpeg.ScreenRecord(selection, "selection", "", "25");
             Thread.Sleep(2000);
             ffmpeg.VideoRecStop();
+            // A device chosen next clears the flag again.
+            FFMPEG.VideoRecCodecs = "mpeg4";
             FFMPEG.VideoRecAudioDisable = false;
+            ffmpeg.ScreenRecord(desktop, "desktop", "Microphone (Stand-in Audio)", "25");
+            Thread.Sleep(2000);
+            ffmpeg.VideoRecStop();
 
+            Assert.StartsWith("hevc|", Media.Probe(selection));
+            Assert.Equal("640x480", Media.Size(selection));
             Assert.StartsWith("mpeg4,vorbis|", Media.Probe(desktop));
             Assert.Equal("1280x720", Media.Size(desktop));
-            Assert.StartsWith("mpeg4|", Media.Probe(selection));
-            Assert.Equal("640x480", Media.Size(selection));
         }
-    
 
         [Fact]
         public void StopAllFFMPEG_EndsLeftoverEncoders()

@@ -158,6 +158,11 @@ namespace ViennaConv
         {
             TempFolderCreate();
             DVDFolder = DVDOutput;
+            // dvdauthor -t adds a title set to what the folder holds: a new DVD starts empty.
+            if (Directory.Exists(DVDOutput))
+            {
+                Directory.Delete(DVDOutput, true);
+            }
             String VobFrame = "";
             if (DvdStandard != null && DvdStandard != "")
             {
@@ -228,8 +233,10 @@ namespace ViennaConv
             TableOfContents(DVDFolder);
             if (BurnDVD == true)
             {
-                // The authoring tool writes the title from the VOB straight to the drive.
-                BurningDVD(Target, VobFile);
+                // The authoring tool writes the title from the VOB straight to the drive. A drive
+                // is named like "D:\", whose backslash would escape the quote after it: "D:\." is
+                // the same folder.
+                BurningDVD(Path.Combine(Target, "."), VobFile);
             }
             else
             {
@@ -279,7 +286,7 @@ namespace ViennaConv
 
         private void Burn_Exited(object sender, EventArgs e)
         {
-            TableOfContents(Target);
+            TableOfContents(Path.Combine(Target, "."));
             Progress = "100%";
         }
 

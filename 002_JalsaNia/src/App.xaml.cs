@@ -13,9 +13,9 @@ namespace JalsaNia
             string argument = e.Args.Length > 0 ? e.Args[0] : null;
             // A file to add to the list, unless it is "/StartMinimized".
             Properties["ArgumentsName"] = argument;
-            // The windows compare this with the literal "/StartMinimized" by reference, so the
-            // interned copy of the text is kept.
-            Properties["Arguments"] = argument == null ? null : string.Intern(argument);
+            // Kept as given: the tray's double-click compares it with the literal "/StartMinimized"
+            // by reference, so it restores the window instead of minimizing it again.
+            Properties["Arguments"] = argument;
         }
     }
 }

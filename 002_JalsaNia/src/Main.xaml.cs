@@ -111,6 +111,11 @@ namespace JalsaNia
             {
                 dep = VisualTreeHelper.GetParent(dep);
             }
+            // The list's context menu lies outside the rows: it edits the selected row.
+            if (dep == null && listView1.SelectedItem != null)
+            {
+                dep = listView1.ItemContainerGenerator.ContainerFromItem(listView1.SelectedItem);
+            }
             if (dep != null)
             {
                 int index = listView1.ItemContainerGenerator.IndexFromContainer(dep);

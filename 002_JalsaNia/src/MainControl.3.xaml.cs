@@ -36,6 +36,10 @@ namespace JalsaNia {
             { 
                 FFMPEG.VideoRecAudioDisable = true;
             }
+            else
+            {
+                FFMPEG.VideoRecAudioDisable = false;
+            }
             // Save Video
             Microsoft.Win32.SaveFileDialog CapSaveDlg = new Microsoft.Win32.SaveFileDialog();
             CapSaveDlg.Filter = "H.264 Avi videó (*.avi)|*.avi|H.265 Avi videó (*.avi)|*.avi|Mpeg 4 (*.mp4)|*.mp4|Matroska file format (*.mkv)|*.mkv|Divix videó (*.mp4)|*.mp4";
@@ -45,7 +49,7 @@ namespace JalsaNia {
             {
                 CapSaveDlg.FilterIndex = 1;
             }
-            if (VRecCodecSel.SelectedValue.ToString() == "h265")
+            if (VRecCodecSel.SelectedValue.ToString() == "libx265")
             {
                 CapSaveDlg.FilterIndex = 2;
             }
@@ -653,7 +657,7 @@ namespace JalsaNia {
         /// </summary>
         private void StartDVDCreate_Click(object sender, RoutedEventArgs e)
         {
-            ListViewItemsData row = ListviewObject ?? listView1.Items.Cast<ListViewItemsData>().FirstOrDefault();
+            ListViewItemsData row = listView1.SelectedItem as ListViewItemsData ?? listView1.Items.Cast<ListViewItemsData>().FirstOrDefault();
             if (row == null || Convert.ToString(DVDPath.Content) == "")
             {
                 return;

@@ -522,7 +522,11 @@ namespace JalsaNia
 
         private void MClearAll_Click(object sender, RoutedEventArgs e)
         {
-            listView1.Items.Clear();
+            // Rows being encoded stay, as with RemoveListItemContexMenu: their end is still to come.
+            foreach (ListViewItemsData row in listView1.Items.Cast<ListViewItemsData>().Where(r => !r.IsEncoding).ToList())
+            {
+                listView1.Items.Remove(row);
+            }
             CheckedCounter();
             ListViewItemsCounter();
         }
@@ -532,20 +536,22 @@ namespace JalsaNia
         /// </summary>
         private void MRename_Click(object sender, RoutedEventArgs e)
         {
-            if (ListviewObject != null)
+            ListViewItemsData row = listView1.SelectedItem as ListViewItemsData;
+            if (row != null)
             {
-                FileRename rename = new FileRename(ListviewObject.ItemsName);
+                FileRename rename = new FileRename(row.ItemsName);
                 rename.Owner = Window.GetWindow(this);
-                rename.TextAvailable += name => ListviewObject.ItemsName = name;
+                rename.TextAvailable += name => row.ItemsName = name;
                 rename.ShowDialog();
             }
         }
 
         private void MSourceFolder_Click(object sender, RoutedEventArgs e)
         {
-            if (ListviewObject != null)
+            ListViewItemsData row = listView1.SelectedItem as ListViewItemsData;
+            if (row != null)
             {
-                Process.Start("explorer.exe", "/select,\"" + ListviewObject.SourceFilePath + "\"");
+                Process.Start("explorer.exe", "/select,\"" + row.SourceFilePath + "\"");
             }
         }
 
@@ -554,12 +560,13 @@ namespace JalsaNia
         /// </summary>
         private void FilePropertiesContextmenu_Click(object sender, RoutedEventArgs e)
         {
-            if (ListviewObject != null)
+            ListViewItemsData row = listView1.SelectedItem as ListViewItemsData;
+            if (row != null)
             {
                 SHELLEXECUTEINFO info = new SHELLEXECUTEINFO();
                 info.cbSize = Marshal.SizeOf(info);
                 info.lpVerb = "properties";
-                info.lpFile = ListviewObject.SourceFilePath;
+                info.lpFile = row.SourceFilePath;
                 info.nShow = 5;
                 // SEE_MASK_INVOKEIDLIST: the verb comes from the file's shell menu.
                 info.fMask = 0x0000000C;

@@ -255,7 +255,7 @@ namespace JalsaNia
         /// </summary>
         private void Log_Click(object sender, RoutedEventArgs e)
         {
-            ListViewItemsData row = ListviewObject;
+            ListViewItemsData row = listView1.SelectedItem as ListViewItemsData;
             if (row != null && FFMPEG.FFMpegDict.ContainsKey(row.ID))
             {
                 LogWindow log = new LogWindow();

@@ -204,7 +204,7 @@ namespace JalsaNia
             VolumeL.Width = VolumeR.Width = 80;
             VcapGroup.Header = "Képernyőrögzítés";
             VideoPanel.Label = "Kodek";
-            Fill(VRecCodecSel, "H.264", "h264", "H.265", "h265", "MPEG-4", "mpeg4", "x264", "libx264", "DivX", "mpeg4 -vtag DIVX");
+            Fill(VRecCodecSel, "H.264", "h264", "H.265", "libx265", "MPEG-4", "mpeg4", "x264", "libx264", "DivX", "mpeg4 -vtag DIVX");
             Select(VRecCodecSel, 0);
             recCapVbitr.Label = "Bitráta";
             Fill(VRecBitrateSel, "1000 kbps", "1000k", "2000 kbps", "2000k", "4000 kbps", "4000k", "8000 kbps", "8000k");

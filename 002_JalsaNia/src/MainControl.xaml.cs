@@ -32,18 +32,6 @@ namespace JalsaNia
     {
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if (Application.Current.Properties["ArgumentsName"] != null)
-            {
-                // "/StartMinimized" and the jump list's "/open" and "/convert" are launch switches,
-                // not files. Any other single argument is handed to AddFiles as one path.
-                if (!new[] { "/StartMinimized", "/open", "/convert" }.Contains(Application.Current.Properties["ArgumentsName"].ToString()))
-                {
-                    String[] Filenames;
-                    Filenames = new String[] { Application.Current.Properties["ArgumentsName"].ToString() };
-                    AddFiles(Filenames);
-                }
-            }
-
             cpuCounter = new PerformanceCounter();
             // "_Total" under Processor Information is the sum over all processors. The counter is
             // sampled once a second.
@@ -185,6 +173,19 @@ namespace JalsaNia
             SettingsPreload.VideoDownloaderFormats = "";
 
             CreateJumpList();
+            // A file to add comes after the loading steps: the galleries, ffmpeg's path and the
+            // temp folder are ready by now.
+            if (Application.Current.Properties["ArgumentsName"] != null)
+            {
+                // "/StartMinimized" and the jump list's "/open" and "/convert" are launch switches,
+                // not files. Any other single argument is handed to AddFiles as one path.
+                if (!new[] { "/StartMinimized", "/open", "/convert" }.Contains(Application.Current.Properties["ArgumentsName"].ToString()))
+                {
+                    String[] Filenames;
+                    Filenames = new String[] { Application.Current.Properties["ArgumentsName"].ToString() };
+                    AddFiles(Filenames);
+                }
+            }
             if (Convert.ToString(Application.Current.Properties["ArgumentsName"]) == "/open")
             {
                 OpenFiles();
@@ -456,7 +457,11 @@ namespace JalsaNia
         {
             // PeakValues are in the range 0 to 1 and are scaled to a 0 to 100 bar. For example,
             // 0.347 gives 34.7, which rounds to 35. Index 1 needs a device reporting at least two
-            // channels.
+            // channels. With no capture device matched, the meter stands still.
+            if (RecDevice == null)
+            {
+                return;
+            }
             VolumeL.Value = (int)System.Math.Round((RecDevice.AudioMeterInformation.PeakValues[0] * 100));
             VolumeR.Value = (int)System.Math.Round((RecDevice.AudioMeterInformation.PeakValues[1] * 100));
         }

@@ -59,6 +59,11 @@ namespace JalsaNia
                 Win7 fe = new Win7();
                 fe.AddControl();
                 fe.Show();
+                // Started with /StartMinimized: OnStateChanged then puts it in the tray when SMTaskbar is on.
+                if ((string)System.Windows.Application.Current.Properties["Arguments"] == "/StartMinimized")
+                {
+                    fe.WindowState = WindowState.Minimized;
+                }
             }
             if (vs.Major <= 5) //Windows Vista alatt nem használható!
             {
@@ -70,6 +75,11 @@ namespace JalsaNia
                 NormalWindow nw = new NormalWindow();
                 nw.AddControl();
                 nw.Show();
+                // Started with /StartMinimized: OnStateChanged then puts it in the tray when SMTaskbar is on.
+                if ((string)System.Windows.Application.Current.Properties["Arguments"] == "/StartMinimized")
+                {
+                    nw.WindowState = WindowState.Minimized;
+                }
             }
         }
         BackgroundWorker worker = new BackgroundWorker();
