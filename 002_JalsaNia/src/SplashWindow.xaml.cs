@@ -59,11 +59,7 @@ namespace JalsaNia
                 Win7 fe = new Win7();
                 fe.AddControl();
                 fe.Show();
-                // Started with /StartMinimized: OnStateChanged then puts it in the tray when SMTaskbar is on.
-                if ((string)System.Windows.Application.Current.Properties["Arguments"] == "/StartMinimized")
-                {
-                    fe.WindowState = WindowState.Minimized;
-                }
+                MinimizeOnStart(fe);
             }
             if (vs.Major <= 5) //Windows Vista alatt nem használható!
             {
@@ -75,11 +71,18 @@ namespace JalsaNia
                 NormalWindow nw = new NormalWindow();
                 nw.AddControl();
                 nw.Show();
-                // Started with /StartMinimized: OnStateChanged then puts it in the tray when SMTaskbar is on.
-                if ((string)System.Windows.Application.Current.Properties["Arguments"] == "/StartMinimized")
-                {
-                    nw.WindowState = WindowState.Minimized;
-                }
+                MinimizeOnStart(nw);
+            }
+        }
+        /// <summary>
+        /// Started with /StartMinimized: OnStateChanged then puts the window in the tray when
+        /// SMTaskbar is on.
+        /// </summary>
+        private static void MinimizeOnStart(Window window)
+        {
+            if ((string)System.Windows.Application.Current.Properties["Arguments"] == "/StartMinimized")
+            {
+                window.WindowState = WindowState.Minimized;
             }
         }
         BackgroundWorker worker = new BackgroundWorker();
