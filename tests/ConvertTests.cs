@@ -114,6 +114,33 @@ namespace ViennaTests
         }
 
         [Fact]
+        public void StartEncode_HardwareChoicesReachTheirOwnJob()
+        {
+            Media.Reset();
+            string source = Media.Clip("hw.mkv", 1);
+            FFMPEG.VCodec = "libx265";
+            FFMPEG.HWOpenCLX265 = true;
+            try
+            {
+                // x265 takes OpenCL among its own parameters and still encodes.
+                Convert(source, Path.Combine(Media.Dir, "opencl"), "00:00:01.000");
+                Assert.StartsWith("hevc,", Media.Probe(Path.Combine(Media.Dir, "opencl.mkv")));
+
+                FFMPEG.HWOpenCLX265 = false;
+                FFMPEG.HWIntelQSync = FFMPEG.HWCuda = true;
+                // There is no such hardware here: the command shows what reached the job.
+                string command = FFMPEG.FFMpegCommands[Convert(source, Path.Combine(Media.Dir, "qsv"), "00:00:01.000")];
+                Assert.StartsWith("-hwaccel cuvid -c:v h264_cuvid -i ", command);
+                Assert.Contains("-c:v h264_qsv ", command);
+                Assert.DoesNotContain("-vcodec", command);
+            }
+            finally
+            {
+                FFMPEG.HWOpenCLX265 = FFMPEG.HWIntelQSync = FFMPEG.HWCuda = false;
+            }
+        }
+
+        [Fact]
         public void StartEncode_FadeAndGrayscaleBecomeOneFilterChain()
         {
             Media.Reset();
@@ -188,6 +215,8 @@ namespace ViennaTests
             ffmpeg.ConvertingEnd += (s, e) => { id = (int)s; done.Set(); };
 
             FFMPEG.MediaJoinList = new System.Collections.Generic.List<string> { Media.Clip("part1.mkv", 1), Media.Clip("part2.mkv", 2) };
+            // The save dialog has already agreed to replace a file of that name.
+            File.WriteAllText(Path.Combine(Media.Dir, "joined.mkv"), "old");
             ffmpeg.MediaJoin(Path.Combine(Media.Dir, "joined.mkv"), false);
             Media.Wait(done);
             Assert.Equal("h264,vorbis|3", Media.Probe(Path.Combine(Media.Dir, "joined.mkv")));

@@ -314,16 +314,13 @@ namespace ViennaConv
 
             if (HWOpenCLX265)
             {
-                openclx265 = "-x265opts opencl ";
+                openclx265 = "-x265-params opencl=1 ";
             }
 
             if (HWCuda)
             {
-                hwacc += "-hwaccel cuvid ";
-
-                // This assigns the static VCodec, which SwitchAdd has already turned into VCodec1
-                // for this call, so it only shows up on the next SwitchAdd.
-                VCodec = "-c:v h264_cuvid ";
+                // h264_cuvid is a decoder, so it goes before -i with its -hwaccel.
+                hwacc += "-hwaccel cuvid -c:v h264_cuvid ";
             }
 
             if (HWDxVa2)
@@ -337,12 +334,12 @@ namespace ViennaConv
 
             if (HWNvenc)
             {
-                VCodec = "-c:v h264_nvenc ";
+                VCodec1 = "-c:v h264_nvenc ";
             }
 
             if (HWIntelQSync)
             {
-                VCodec = "-c:v h264_qsv ";
+                VCodec1 = "-c:v h264_qsv ";
             }
 
             // Scan method 1 keeps interlacing with interlaced DCT/ME flags. Method 2, and AMD VCE
@@ -389,7 +386,7 @@ namespace ViennaConv
                 }
 
 
-                if (VCodec == "hevc")
+                if (VCodec == "libx265")
                 {
                     VCodec1 = "-c:v hevc_amf ";
                 }
@@ -1614,7 +1611,7 @@ namespace ViennaConv
                 process.StartInfo.FileName = ffmpegPath;
                 process.StartInfo.WorkingDirectory = Path.GetDirectoryName(ffmpegPath);
                 // files ends with an opening quote, so this closes the quoted output path.
-                process.StartInfo.Arguments = files + FileName + "\"";
+                process.StartInfo.Arguments = "-y" + files + FileName + "\"";
                 if (HideCMD == true)
                 {
                     process.StartInfo.CreateNoWindow = true;

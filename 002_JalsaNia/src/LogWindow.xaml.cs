@@ -25,6 +25,7 @@ namespace JalsaNia
     {
         public int ID;
         public string Switch = "";
+        public bool Scroll;
         string temp = Path.GetTempPath();
         DispatcherTimer timer = new DispatcherTimer();
         public LogWindow()
@@ -58,6 +59,11 @@ namespace JalsaNia
         void timer_Tick(object sender, EventArgs e)
         {
             LogText.Inlines.Add(FFMPEG.FFMpegDict[ID].Last() + "\n");
+            // With "Napló görgetése" on, the newest line stays in view.
+            if (Scroll)
+            {
+                LogScroller.ScrollToEnd();
+            }
         }
 
 

@@ -103,6 +103,11 @@ namespace JalsaNia
         /// 
         private void RecentItemWrite(string text)
         {
+            // "Legutóbbi fájlok" off records nothing.
+            if (ini.IniReadValue("Settings", "Recent") == "false")
+            {
+                return;
+            }
             // Stays false when the history file does not exist yet, so the first call always
             // writes a new file holding just this text.
             bool textsearch = false;
@@ -608,20 +613,31 @@ namespace JalsaNia
         private void X264_X265_Read()
         {
             // Each key is read from the ini file again on every comparison; a key that is missing
-            // or empty leaves the current encoder value unchanged.
+            // or empty leaves the current encoder value unchanged, and "none" clears it.
             if (ini.IniReadValue("x264_x265", "x264Presets") != "" && ini.IniReadValue("x264_x265", "x264Presets") != null && ini.IniReadValue("x264_x265", "x264Presets") != "none")
             {
                 FFMPEG.presets = ini.IniReadValue("x264_x265", "x264Presets");
+            }
+            else if (ini.IniReadValue("x264_x265", "x264Presets") == "none")
+            {
+                FFMPEG.presets = "";
             }
             if (ini.IniReadValue("x264_x265", "x264ProfileLevel") != "" && ini.IniReadValue("x264_x265", "x264ProfileLevel") != "none")
             {
                 FFMPEG.x264ProfileLevel = ini.IniReadValue("x264_x265", "x264ProfileLevel");
             }
-            // The placeholders "none" and "Nincs" both mean no CRF value, so neither is passed on
-            // to the encoder.
+            else if (ini.IniReadValue("x264_x265", "x264ProfileLevel") == "none")
+            {
+                FFMPEG.x264ProfileLevel = "";
+            }
+            // The placeholders "none" and "Nincs" both mean no CRF value, so either clears it.
             if (ini.IniReadValue("x264_x265", "x264crf") != "" && ini.IniReadValue("x264_x265", "x264crf") != "none" && ini.IniReadValue("x264_x265", "x264crf") != "Nincs")
             {
                 FFMPEG.x264crf = ini.IniReadValue("x264_x265", "x264crf");
+            }
+            else if (ini.IniReadValue("x264_x265", "x264crf") == "none" || ini.IniReadValue("x264_x265", "x264crf") == "Nincs")
+            {
+                FFMPEG.x264crf = "";
             }
 
         }

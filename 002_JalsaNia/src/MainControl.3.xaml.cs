@@ -42,7 +42,7 @@ namespace JalsaNia {
             }
             // Save Video
             Microsoft.Win32.SaveFileDialog CapSaveDlg = new Microsoft.Win32.SaveFileDialog();
-            CapSaveDlg.Filter = "H.264 Avi videó (*.avi)|*.avi|H.265 Avi videó (*.avi)|*.avi|Mpeg 4 (*.mp4)|*.mp4|Matroska file format (*.mkv)|*.mkv|Divix videó (*.mp4)|*.mp4";
+            CapSaveDlg.Filter = "H.264 Avi videó (*.avi)|*.avi|H.265 Avi videó (*.avi)|*.avi|Mpeg 4 (*.mp4)|*.mp4|Matroska file format (*.mkv)|*.mkv|Divix videó (*.avi)|*.avi";
             // FilterIndex is 1-based and follows the order of the Filter entries above, so each
             // codec picks its matching file type.
             if (VRecCodecSel.SelectedValue.ToString() == "h264")

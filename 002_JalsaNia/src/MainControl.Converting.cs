@@ -38,12 +38,13 @@ namespace JalsaNia
             FFMPEG.LogPath = ErrorLOGpath + "\\Vienna_Encoder_Log_" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm") + ".txt";
             int threads;
             FFMPEG.Threads = int.TryParse(ini.IniReadValue("Settings", "Threads"), out threads) ? threads.ToString() : "";
+            // Tune, profile and CABAC are H.264 options; CABAC off means the plain CAVLC entropy coder.
+            bool h264 = FFMPEG.VCodec.Contains("264");
             string tuning = ini.IniReadValue("Settings", "Tuning");
-            FFMPEG.tuning = tuning != "none" && tuning != "Nincs" ? tuning : "";
+            FFMPEG.tuning = tuning != "none" && tuning != "Nincs" && h264 ? tuning : "";
             string profile = ini.IniReadValue("x264_x265", "x264Profile");
-            FFMPEG.x264Profile = profile != "none" ? profile : "";
-            // CABAC off means the plain CAVLC entropy coder of the H.264 encoder.
-            FFMPEG.CommandFFMpeg = ini.IniReadValue("Settings", "x264Cabac") == "false" && FFMPEG.VCodec.Contains("264") ? "-coder 0 " : "";
+            FFMPEG.x264Profile = profile != "none" && h264 ? profile : "";
+            FFMPEG.CommandFFMpeg = ini.IniReadValue("Settings", "x264Cabac") == "false" && h264 ? "-coder 0 " : "";
 
             elapsedTime.Restart();
             StartQueued();
@@ -261,6 +262,7 @@ namespace JalsaNia
                 LogWindow log = new LogWindow();
                 log.ID = row.ID;
                 log.Switch = FFMPEG.FFMpegCommands.ContainsKey(row.ID) ? FFMPEG.FFMpegCommands[row.ID] : "";
+                log.Scroll = ini.IniReadValue("Settings", "LogScroll") == "true";
                 log.IsLog += open => row.IsLog = open;
                 log.Owner = Window.GetWindow(this);
                 row.IsLog = true;

@@ -473,16 +473,8 @@ namespace JalsaNia
                     FFMPEG.InterlacedScanMethod = int.Parse(ini.IniReadValue("HWAcc", "InterlaceMethod"));
                 }
             }
-            // The OpenCL flags are only ever set to true here, never cleared, so a "false" in the
-            // ini does not undo an earlier true.
-            if (ini.IniReadValue("HWAcc", "Openclx264") == "true")
-            {
-                FFMPEG.HWOpenCLX264 = true;
-            }
-            if (ini.IniReadValue("HWAcc", "Openclx265") == "true")
-            {
-                FFMPEG.HWOpenCLX265 = true;
-            }
+            FFMPEG.HWOpenCLX264 = ini.IniReadValue("HWAcc", "Openclx264") == "true";
+            FFMPEG.HWOpenCLX265 = ini.IniReadValue("HWAcc", "Openclx265") == "true";
             FFMPEG.HWDxVa2 = SettingsPreload.dxva2Set;
             FFMPEG.HWIntelQSync = SettingsPreload.qsvSet;
             FFMPEG.HWCuda = SettingsPreload.cudaSet;
@@ -597,7 +589,12 @@ namespace JalsaNia
             JoinTimer.IsEnabled = false;
             MainProgressbar(0.00, 0);
             // shutcommand 6 closes the host window. Other values go to WindowsEvent.AfterEvents.
-            if (shutcommand == 6)
+            // After a stop neither that nor the done message runs, as after a convert.
+            if (UserAbort)
+            {
+                VideoJoinButton = false;
+            }
+            else if (shutcommand == 6)
             {
                 Window currentWin = Window.GetWindow(this);
                 currentWin.Close();
@@ -655,7 +652,9 @@ namespace JalsaNia
             if (IsMusic == true)
             {
                 videoContainerList.IsEnabled = false;
-                ContainerSel.SelectedItem = audioContainerList.Items[0];
+                // The audio container that takes the chosen audio codec: AAC .m4a, Vorbis .ogg,
+                // FLAC .flac, otherwise MP3 .mp3.
+                ContainerSel.SelectedItem = audioContainerList.Items[FFMPEG.ACodec == "aac" ? 1 : FFMPEG.ACodec == "libvorbis" ? 2 : FFMPEG.ACodec == "flac" ? 3 : 0];
                 onlyaudioCb.IsChecked = true;
                 FFMPEG.disable_video = true;
             }

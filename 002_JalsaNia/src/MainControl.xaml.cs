@@ -456,14 +456,14 @@ namespace JalsaNia
         private void VolumeMeterTimer_Tick(object sender, EventArgs e)
         {
             // PeakValues are in the range 0 to 1 and are scaled to a 0 to 100 bar. For example,
-            // 0.347 gives 34.7, which rounds to 35. Index 1 needs a device reporting at least two
-            // channels. With no capture device matched, the meter stands still.
+            // 0.347 gives 34.7, which rounds to 35. A one-channel device shows its one value on
+            // both bars. With no capture device matched, the meter stands still.
             if (RecDevice == null)
             {
                 return;
             }
             VolumeL.Value = (int)System.Math.Round((RecDevice.AudioMeterInformation.PeakValues[0] * 100));
-            VolumeR.Value = (int)System.Math.Round((RecDevice.AudioMeterInformation.PeakValues[1] * 100));
+            VolumeR.Value = (int)System.Math.Round((RecDevice.AudioMeterInformation.PeakValues[RecDevice.AudioMeterInformation.PeakValues.Count > 1 ? 1 : 0] * 100));
         }
 
         public void ClosingWindow()

@@ -574,6 +574,11 @@ namespace JalsaNia
 
         private void okButton_Click(object sender, RoutedEventArgs e)
         {
+            // OK writes the encoding page as well, so a page never opened is read first.
+            if (!CondecsLoaded)
+            {
+                CodecsPageLoad();
+            }
 
             // Combo boxes are stored as their selected index, which MainPageLoad and the
             // constructor read back as an index.
