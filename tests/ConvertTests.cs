@@ -141,6 +141,44 @@ namespace ViennaTests
         }
 
         [Fact]
+        public void StartEncode_VideoDelayMovesThePictureInADelayFile()
+        {
+            Media.Reset();
+            string source = Media.Clip("delay.mkv", 2);
+            FFMPEG.vDelay = "1.5";
+            try
+            {
+                Convert(source, Path.Combine(Media.Dir, "delayed"), "00:00:02.000");
+            }
+            finally
+            {
+                FFMPEG.vDelay = "";
+            }
+            Assert.Equal("video,1.500000\naudio,0.000000", Media.Run("/usr/bin/ffprobe", "-v error -show_entries stream=codec_type,start_time -of csv=p=0 \"" + Path.Combine(Media.Dir, "delayed_delay.mkv") + "\"").Trim());
+        }
+
+        [Fact]
+        public void StartEncode_CoverPictureGoesIntoTheSoundFile()
+        {
+            Media.Reset();
+            string source = Media.Clip("uncovered.mp3", 1, false);
+            string cover = Path.Combine(Media.Dir, "cover.png");
+            Media.Run("/usr/bin/ffmpeg", "-y -f lavfi -i color=red:s=64x64 -frames:v 1 \"" + cover + "\"");
+            FFMPEG.disable_video = true;
+            FFMPEG.Extension = ".mp3";
+            FFMPEG.cover = "\"" + cover + "\"";
+            try
+            {
+                Convert(source, Path.Combine(Media.Dir, "covered"), "00:00:01.000");
+            }
+            finally
+            {
+                FFMPEG.cover = "";
+            }
+            Assert.Equal("mp3,png|1", Media.Probe(Path.Combine(Media.Dir, "covered.mp3")));
+        }
+
+        [Fact]
         public void StartEncode_FadeAndGrayscaleBecomeOneFilterChain()
         {
             Media.Reset();

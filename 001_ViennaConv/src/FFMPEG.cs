@@ -581,11 +581,11 @@ namespace ViennaConv
             if (subtitle != "" && subtitle != null)
             {
                 // The subtitles filter treats ':' as an option separator, so the drive colon is
-                // escaped. For example, C:\Subs\a.srt becomes C\:\Subs, and the result is
-                // 'C\:\Subs\a.srt'. The Substring(2) assumes a two-character drive root such as
-                // "C:".
-                string combine = Path.GetPathRoot(subtitle).TrimEnd('\\', ':') + "\\:" + Path.GetDirectoryName(subtitle).Substring(2);
-                subtitle1 = "-vf \"subtitles='" + combine + "\\" + Path.GetFileName(subtitle) + "'\" ";
+                // escaped, and drops single backslashes, so the folders are joined with '/'. For
+                // example, C:\Subs\a.srt becomes 'C\:/Subs/a.srt'. The Substring(2) assumes a
+                // two-character drive root such as "C:".
+                string combine = Path.GetPathRoot(subtitle).TrimEnd('\\', ':') + "\\:" + Path.GetDirectoryName(subtitle).Substring(2).Replace('\\', '/');
+                subtitle1 = "-vf \"subtitles='" + combine + "/" + Path.GetFileName(subtitle) + "'\" ";
                 disable_sub = "";
             }
 
@@ -607,10 +607,8 @@ namespace ViennaConv
                 aDelay1 = "-async " + aDelay + " ";
             }
 
-            if (vDelay != "" && vDelay != null)
-            {
-                vDelay1 = "-vsync " + vDelay + " ";
-            }
+            // The video delay is applied to the finished file by Delay, not to this encode.
+            vDelay1 = "";
 
             // 1 and 2 are single 90-degree transposes in opposite directions. 3 applies
             // transpose=2 twice, which is a 180-degree turn. 0 removes any rotation.
@@ -721,10 +719,10 @@ namespace ViennaConv
                 }
             }
 
-            //Audió hang, kép nélkul
+            //Audió hang, kép nélkul (a given cover picture stays)
             if (disable_video == true)
             {
-                if (idv3 == false)
+                if (idv3 == false && (cover == "" || cover == null))
                 {
                     disableVid = "-vn ";
                 }
@@ -794,7 +792,7 @@ namespace ViennaConv
             //ki listára
             PublicCommands = Commands;
         }
-        //Reencoder
+        //Re-mux with the delay
         private void Delay(string Inputfile)
         {
             if (aDelay != "")
@@ -808,14 +806,13 @@ namespace ViennaConv
 
 
             string stringPathWithoutExtension = Path.GetFileNameWithoutExtension(Inputfile);
-            // This is a bare file name, so the "_delay" file is written to the encoder's working
-            // directory, not next to the input.
-            string outfile = (stringPathWithoutExtension + "_delay" + Path.GetExtension(Inputfile));
+            // The "_delay" file is written next to the input.
+            string outfile = Path.Combine(Path.GetDirectoryName(Inputfile), stringPathWithoutExtension + "_delay" + Path.GetExtension(Inputfile));
 
             Process process = new Process();
             process.StartInfo.FileName = ffmpegPath;
             process.StartInfo.WorkingDirectory = Path.GetDirectoryName(ffmpegPath);
-            process.StartInfo.Arguments = "-i \"" + Inputfile + "\" " + aDelay1 + vDelay1 + macska + outfile + macska;
+            process.StartInfo.Arguments = "-i \"" + Inputfile + "\" " + aDelay1 + vDelay1 + "-c copy " + macska + outfile + macska;
             process.StartInfo.CreateNoWindow = true;
             process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             process.EnableRaisingEvents = true;
@@ -1113,7 +1110,7 @@ namespace ViennaConv
                 FFMpegDict.Add(process.Id, new List<string> { "Elinditva: " + process.Id.ToString() + " Fájlnév: " + FileOutfileName });
                 FFConvertLenght2[process.Id] = FFLenghToString;
                 FFProgressMax[process.Id] = setProgressMax;
-                FFMpegOutFilename[process.Id] = FileOutfileName;
+                FFMpegOutFilename[process.Id] = nevpath;
                 FFProgressKnow[process.Id] = knowlenght;
                 FFConverting[process.Id] = true;
                 EncodeFinished[process.Id] = false;
@@ -1290,7 +1287,11 @@ namespace ViennaConv
         private void ffmpegProcess_Exited(object sender, EventArgs e)
         {
             Process p = (Process)sender;
-                Delay(FFMpegOutFilename[p.Id]);
+                // A set delay is applied to the finished file; the first of two passes writes none.
+                if ((aDelay != "" || vDelay != "") && FFMpegOutFilename[p.Id] != "")
+                {
+                    Delay(FFMpegOutFilename[p.Id]);
+                }
                 FFConverting[p.Id] = false;
                 FFProgress[p.Id] = FFProgressMax[p.Id];
                 FFPercent[p.Id] = "100%";

@@ -631,8 +631,8 @@ namespace JalsaNia {
         private void DVDFileRemove_Click(object sender, RoutedEventArgs e)
         {
             DVDPath.Content = "";
-            // The remove button is expected to be the third child of DVDPathStackPanel, the one
-            // added by DVDPathDelButton.
+            // The remove button is the third child of DVDPathStackPanel, after the caption and
+            // the path.
             DVDPathStackPanel.Children.RemoveAt(2);
             DVDWrite.IsEnabled = false;
         }

@@ -93,7 +93,8 @@ namespace JalsaNia
             FFMPEG.subtitle = row.subtitleTb ?? "";
             FFMPEG.SubDisable = row.SubtitleDisable;
             FFMPEG.MetaData = row.MetaData ?? "";
-            FFMPEG.cover = row.IsCover ? "\"" + row.ListImage_Thumbnail + "\"" : "";
+            // A cover picture goes into sound files only; a video keeps its own picture.
+            FFMPEG.cover = row.IsCover && row.listVidIcovis == "Hidden" ? "\"" + row.ListImage_Thumbnail + "\"" : "";
             if (ini.IniReadValue("HWAcc", "HWInterlacedDV") == "auto")
             {
                 FFMPEG.HWInterlacedDV = row.InterlaceType == "Interlaced" || row.InterlaceType == "MBAFF";

@@ -234,6 +234,7 @@ namespace JalsaNia
             DVDWrite.IsEnabled = false;
             Fill(DVDWriteCat, "1x", "1", "2x", "2", "4x", "4", "8x", "8", "16x", "16");
             Select(DVDWriteCat, 2);
+            DVDPathCaption.Content = "Cél:";
             DVDPath.Content = "";
             StartDVDCreate.Label = "DVD készítése";
 

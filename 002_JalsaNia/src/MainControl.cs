@@ -199,6 +199,7 @@ namespace JalsaNia {
         internal RibbonComboBox DVDWrite;
         internal RibbonGallery DVDWriteCat;
         internal StackPanel DVDPathStackPanel;
+        internal Label DVDPathCaption;
         internal Label DVDPath;
         internal RibbonButton StartDVDCreate;
 
@@ -703,6 +704,10 @@ namespace JalsaNia {
             DVDWrite.Items.Add(DVDWriteCat);
             dvdGroup.Items.Add(DVDWrite);
             DVDPathStackPanel = new StackPanel();
+            // Caption, path, then the remove button, which DVDFileRemove_Click takes out as the
+            // third child.
+            DVDPathCaption = new Label();
+            DVDPathStackPanel.Children.Add(DVDPathCaption);
             DVDPath = new Label();
             DVDPathStackPanel.Children.Add(DVDPath);
             dvdGroup.Items.Add(DVDPathStackPanel);

@@ -629,8 +629,9 @@ namespace JalsaNia
             string filename = fileName + intend + this.VideoEditList.Items.Count.ToString();
             string sourcePath = System.IO.Path.GetFullPath(this.FileNameText);
             string thumbLoc = "";
-            // Thumbnail generation uses the end mark text as its timestamp.
-            VideoThumb.Cut = 0;
+            // Thumbnail generation uses the end mark text as its timestamp. Each cut gets its own
+            // picture, numbered like its name.
+            VideoThumb.Cut = this.VideoEditList.Items.Count;
             VideoThumb.ThumbnailCreate(sourcePath, this.CutELB.Text.ToString());
             thumbLoc = VideoThumb.ThumbPath;
             bool sub =(bool) this.SubCb.IsChecked;

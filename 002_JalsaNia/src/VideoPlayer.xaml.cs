@@ -132,6 +132,11 @@ namespace JalsaNia
                         }
                         
                     } 
+                    // After Stop, MediaOpened does not run again, so the timer restarts here.
+                    if (TotalTime.TotalSeconds > 0)
+                    {
+                        timerVideoTime.Start();
+                    }
                 }
 
             }

@@ -177,7 +177,7 @@ namespace JalsaNia.Forms
 
             if (yearTB.Text != "")
             {
-                MetaData = MetaData + "-metadata year=" + macska + EscapeArgument(yearTB.Text) + macska + " ";
+                MetaData = MetaData + "-metadata date=" + macska + EscapeArgument(yearTB.Text) + macska + " ";
             }
 
             // Raising the event throws if nothing has subscribed, so the caller must subscribe

@@ -31,12 +31,14 @@ namespace JalsaNia.Forms
             public string ListImage_Thumbnail { get; set; }
 
             /// <summary>
-            /// Every item starts with the inactive star; object initializers that set FavIcon run
-            /// after this constructor and override it.
+            /// Every item starts with the inactive star and "false", the value the star's click
+            /// compares against; object initializers that set FavIcon and EnabledFav run after
+            /// this constructor and override them.
             /// </summary>
             public ListBoxItem()
             {
                 FavIcon = @"pack://application:,,,/ViennaResources;Component/Images/favInactive.png";
+                EnabledFav = "false";
             }
 
             public string FavIcon { get; set; }
