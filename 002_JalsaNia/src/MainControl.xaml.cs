@@ -462,8 +462,9 @@ namespace JalsaNia
             {
                 return;
             }
-            VolumeL.Value = (int)System.Math.Round((RecDevice.AudioMeterInformation.PeakValues[0] * 100));
-            VolumeR.Value = (int)System.Math.Round((RecDevice.AudioMeterInformation.PeakValues[RecDevice.AudioMeterInformation.PeakValues.Count > 1 ? 1 : 0] * 100));
+            var peaks = RecDevice.AudioMeterInformation.PeakValues;
+            VolumeL.Value = (int)System.Math.Round((peaks[0] * 100));
+            VolumeR.Value = (int)System.Math.Round((peaks[peaks.Count > 1 ? 1 : 0] * 100));
         }
 
         public void ClosingWindow()
