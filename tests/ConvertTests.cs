@@ -8,11 +8,11 @@ namespace ViennaTests
 {
     public class ConvertTests
     {
-        static int Convert(string source, string output, string length, string start = "", string end = "")
+        static int Convert(string source, string output, string length, string start = "", string end = "", FFMPEG ffmpeg = null)
         {
             var done = new ManualResetEventSlim();
             int id = 0;
-            var ffmpeg = new FFMPEG();
+            ffmpeg = ffmpeg ?? new FFMPEG();
             ffmpeg.ConvertingEnd += (s, e) => { id = (int)s; done.Set(); };
             ffmpeg.StartEncode(source, output, length, start, end);
             Media.Wait(done);
@@ -49,22 +49,64 @@ namespace ViennaTests
             string source = Media.Clip("cut.mkv", 6);
             string output = Path.Combine(Media.Dir, "cut-out");
 
-            int id = Convert(source, output, "00:00:06.000", "00:00:01", "00:00:03");
+            var ffmpeg = new FFMPEG();
+            int id = Convert(source, output, "00:00:06.000", "00:00:01", "00:00:03", ffmpeg);
 
             Assert.EndsWith("|2", Media.Probe(output + ".mkv"));
             Assert.Equal(2, FFMPEG.FFProgressMax[id]);
+
+            // The next job of the same instance has no cut.
+            Convert(source, output, "00:00:06.000", "", "", ffmpeg);
+            Assert.EndsWith("|6", Media.Probe(output + ".mkv"));
+        }
+
+        [Fact]
+        public void StartEncode_AJobThatCannotStartRaisesConveringError()
+        {
+            Media.Reset();
+            FFMPEG.ffmpegPath = Path.Combine(Media.Dir, "no-such-ffmpeg");
+            var ffmpeg = new FFMPEG();
+            bool failed = false;
+            ffmpeg.ConveringError += (s, e) => failed = true;
+
+            ffmpeg.StartEncode(Media.Clip("unstarted.mkv", 1), Path.Combine(Media.Dir, "unstarted-out"), "00:00:01.000");
+
+            Assert.True(failed);
+        }
+
+        [Fact]
+        public void StartEncode_AFirstPassLeavesTheNextJobsQuotes()
+        {
+            Media.Reset();
+            string source = Media.Clip("passes.mkv", 1);
+            var ffmpeg = new FFMPEG();
+            FFMPEG.pass = 1;
+            FFMPEG.CommandFFMpeg = "-f null - ";
+            try
+            {
+                // Its status lines have no size ("size=N/A").
+                Convert(source, "", "00:00:01.000", "", "", ffmpeg);
+            }
+            finally
+            {
+                FFMPEG.pass = 0;
+                FFMPEG.CommandFFMpeg = "";
+            }
+            Convert(source, Path.Combine(Media.Dir, "second pass"), "00:00:01.000", "", "", ffmpeg);
+
+            Assert.Equal("h264,vorbis|1", Media.Probe(Path.Combine(Media.Dir, "second pass.mkv")));
         }
 
         [Fact]
         public void StartEncode_WithoutLengthProbesTheSource()
         {
             Media.Reset();
-            string source = Media.Clip("probe.mkv", 3);
-            new FFMPEG().ffprobeInfo(source);
-            Assert.Equal("00:00:03", FFMPEG.InfoLenght);
+            var ffmpeg = new FFMPEG();
+            ffmpeg.ffprobeInfo(Media.Clip("info.mkv", 2));
+            Assert.Equal("00:00:02", FFMPEG.InfoLenght);
             Assert.True(FFMPEG.InfoKnow);
 
-            int id = Convert(source, Path.Combine(Media.Dir, "probed"), "");
+            int id = Convert(Media.Clip("probe.mkv", 3), Path.Combine(Media.Dir, "probed"), "", "", "", ffmpeg);
 
             Assert.Equal(3, FFMPEG.FFProgressMax[id]);
             Assert.Equal("00:00:03", FFMPEG.FFConvertLenght2[id]);
@@ -167,6 +209,7 @@ namespace ViennaTests
             FFMPEG.disable_video = true;
             FFMPEG.Extension = ".mp3";
             FFMPEG.cover = "\"" + cover + "\"";
+            FFMPEG.copyaudiocodecs = true;
             try
             {
                 Convert(source, Path.Combine(Media.Dir, "covered"), "00:00:01.000");
@@ -174,20 +217,27 @@ namespace ViennaTests
             finally
             {
                 FFMPEG.cover = "";
+                FFMPEG.copyaudiocodecs = false;
             }
             Assert.Equal("mp3,png|1", Media.Probe(Path.Combine(Media.Dir, "covered.mp3")));
         }
 
         [Fact]
-        public void StartEncode_FadeAndGrayscaleBecomeOneFilterChain()
+        public void StartEncode_FiltersBecomeOneChainEach()
         {
             Media.Reset();
             string source = Media.Clip("effects.mkv", 2);
             FFMPEG.EffectFadeIn = "st=0:d=1";
             FFMPEG.EffectBW = "hue=s=0";
+            FFMPEG.vidRotate = "1";
+            FFMPEG.atempo = "2.0";
             string output = Path.Combine(Media.Dir, "effects-out");
 
             Convert(source, output, "00:00:02.000");
+
+            Assert.Equal("240x320", Media.Size(output + ".mkv"));
+            // Twice the tempo: the 2 s tone lasts 1 s.
+            Assert.StartsWith("00:00:01.0", Media.Run("/usr/bin/ffprobe", "-v error -select_streams a -show_entries stream_tags=DURATION -of csv=p=0 \"" + output + ".mkv\"").Trim());
 
             // One "YAVG,SATMAX" line a frame: the first frame black, every frame without colour.
             string[] frames = Media.Run("/usr/bin/ffprobe", "-v error -f lavfi -i \"movie=" + output + ".mkv,signalstats\" -show_entries frame_tags=lavfi.signalstats.YAVG,lavfi.signalstats.SATMAX -of csv=p=0").Trim().Split('\n');

@@ -39,7 +39,7 @@ namespace ViennaTests
             FFMPEG.VCodec = FFMPEG.ACodec = FFMPEG.Resolution = FFMPEG.VBitrate = FFMPEG.ABitrate = "";
             FFMPEG.Extension = ".mkv";
             FFMPEG.disable_video = FFMPEG.disable_audio = false;
-            FFMPEG.EffectBW = FFMPEG.EffectFadeIn = "";
+            FFMPEG.EffectBW = FFMPEG.EffectFadeIn = FFMPEG.vidRotate = FFMPEG.atempo = "";
             FFMPEG.OutfileAccess = 1;
             FFMPEG.ErorCodeDatabase = new System.Data.DataSet();
         }

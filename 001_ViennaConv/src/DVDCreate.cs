@@ -145,9 +145,9 @@ namespace ViennaConv
                         // gives ["12345", ""], so index 0 holds the number.
                         string[] FileSizeS = System.Text.RegularExpressions.Regex.Split(FSize, @"[\s,kB]+");
 
-                        // Example: 12345 / 1024 = 12.056 MB. If the line has "time=" but no "kB"
-                        // figure, FSize is empty, and Double.Parse throws on the empty string.
-                        double trsize = Double.Parse(FileSizeS[0].ToString()) / 1024;
+                        // Example: 12345 / 1024 = 12.056 MB. A line with "time=" but no "kB"
+                        // figure counts as 0 kB.
+                        double trsize = (FSize == "" ? 0 : Double.Parse(FileSizeS[0].ToString())) / 1024;
                         DvdFileSize = String.Format("{0:0.000}", trsize) + " MB";
                     }
                 }
@@ -220,7 +220,7 @@ namespace ViennaConv
                     String FSize = RxSzie.ToString();
                     string[] FileSizeS = System.Text.RegularExpressions.Regex.Split(FSize, @"[\s,kB]+");
 
-                    double trsize = Double.Parse(FileSizeS[0].ToString()) / 1024;
+                    double trsize = (FSize == "" ? 0 : Double.Parse(FileSizeS[0].ToString())) / 1024;
                     DvdFileSize = String.Format("{0:0.000}", trsize) + " MB";
                 }
             }

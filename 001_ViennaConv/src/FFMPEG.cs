@@ -503,7 +503,7 @@ namespace ViennaConv
             }
             if (atempo != "")
             {
-                atempo1 = "-filter:a \"atempo=" + atempo + " ";
+                atempo1 = "-filter:a \"atempo=" + atempo + "\" ";
             }
             //Metadata
             if (composer != "")
@@ -788,7 +788,17 @@ namespace ViennaConv
             // The order matters. ErrorRepair comes first so that repair options from the error
             // table lead the retry command, and the cover and audio inputs (-i) come before the
             // output options.
-            Commands = ErrorRepair + AudioPath1 + aDelay1 + vDelay1 + VCodec1 + copyAud + copyVid + cover1 + Resolution1 + vidminrate1 + vidmaxrate1 + vidRotate1 + EffectFadeIn1 + EffectFadeOut1 + EffectFadeAudio1 + EffectSepia1 + EffectBW1 + Brightness1 + fps1 + colorspace + VBitrate1 + videoaspect1 + pass1 + pass2 + disableAud + ACodec1 + ABitrate1 + Asample1 + AChannels1 + Avol1 + atempo1 + disableVid + disable_sub + MetaData + composer1 + title1 + author1 + comment1 + album1 + idv31 + subtitle1 + x264crf1 + openclx264 + openclx265 + presets1 + tuning1 + Flagsx264 + Threads1 + x264Profile1 + x264ProfileLevel1 + stereoscopicInput + stereoscopic + interlace;
+            Commands = ErrorRepair + AudioPath1 + cover1 + aDelay1 + vDelay1 + VCodec1 + copyAud + copyVid + Resolution1 + vidminrate1 + vidmaxrate1 + vidRotate1 + EffectFadeIn1 + EffectFadeOut1 + EffectFadeAudio1 + EffectSepia1 + EffectBW1 + Brightness1 + fps1 + colorspace + VBitrate1 + videoaspect1 + pass1 + pass2 + disableAud + ACodec1 + ABitrate1 + Asample1 + AChannels1 + Avol1 + atempo1 + disableVid + disable_sub + MetaData + composer1 + title1 + author1 + comment1 + album1 + idv31 + subtitle1 + x264crf1 + openclx264 + openclx265 + presets1 + tuning1 + Flagsx264 + Threads1 + x264Profile1 + x264ProfileLevel1 + stereoscopicInput + stereoscopic + interlace;
+            // ffmpeg keeps only the last -vf (or -af) of an output and refuses one beside
+            // -filter_complex, so the video filters, and the audio filters, each become one chain
+            // where the first of them stood.
+            foreach (string[] filter in new[] { new[] { "vf|filter_complex", "-vf" }, new[] { "af|filter:a", "-af" } })
+            {
+                string pattern = "-(?:" + filter[0] + ") (?:\"([^\"]*)\"|(\\S+)) ";
+                string chain = filter[1] + " \"" + string.Join(",", Regex.Matches(Commands, pattern).Cast<Match>().Select(m => m.Groups[1].Value + m.Groups[2].Value)) + "\" ";
+                int found = 0;
+                Commands = Regex.Replace(Commands, pattern, m => found++ == 0 ? chain : "");
+            }
             //ki listára
             PublicCommands = Commands;
         }
@@ -866,12 +876,8 @@ namespace ViennaConv
             int ID = 0;
             bool knowlenght = false;
 
-            // Cutting needs both a start and an end. Once set, EnableCut stays true on this
-            // instance.
-            if (StartCut != "" && EndCut != "")
-            {
-                EnableCut = true;
-            }
+            // Cutting needs both a start and an end, for this job alone.
+            EnableCut = StartCut != "" && EndCut != "";
             try
             {
                 //Forrás fájlnév kinyerése elérési útból
@@ -1017,7 +1023,9 @@ namespace ViennaConv
                     #endregion
                 }
 
-                // Os-nak megfelelő elérési út
+                // Os-nak megfelelő elérési út. A job without a cut keeps none of an earlier one.
+                StartVideos = "";
+                EndVideos = "";
                 if (StartCut != "")
                 {
                     StartVideos = "-ss " + StartCut + " ";
@@ -1064,13 +1072,13 @@ namespace ViennaConv
                     nevpath = Path.Combine(Path.GetDirectoryName(newpath), outfile + "_" + DateFile + Extension);
                 }
 
-                // The first pass writes no named output. Clearing macska removes the quotes around
-                // the empty path, and because it is a field it stays empty for every later call on
-                // this instance.
+                // The first pass writes no named output, so the quotes around the empty path are
+                // left out of this job's command alone.
+                string quote = macska;
                 if (pass == 1)
                 {
                     nevpath = "";
-                    macska = "";
+                    quote = "";
                 }
 
                 Process process = new Process();
@@ -1078,7 +1086,7 @@ namespace ViennaConv
                 process.StartInfo.WorkingDirectory = Path.GetDirectoryName(ffmpegPath);
                 // hwacc and -ss come before -i, so they act as input options (decoder choice and
                 // input seek). The output switches follow the input.
-                process.StartInfo.Arguments = hwacc + StartVideos + "-i \"" + infile + "\" " + owerWriteFile + EndVideos + Commands + CommandFFMpeg + macska + nevpath + macska;
+                process.StartInfo.Arguments = hwacc + StartVideos + "-i \"" + infile + "\" " + owerWriteFile + EndVideos + Commands + CommandFFMpeg + quote + nevpath + quote;
                 if (HideCMD == true)
                 {
                     process.StartInfo.CreateNoWindow = true;
@@ -1092,11 +1100,9 @@ namespace ViennaConv
                 process.ErrorDataReceived += ffmpeg_ErrorDataReceived;
                 process.Exited += ffmpegProcess_Exited;
                 process.Start();
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
 
                 // The process ID keys every per-job dictionary. Dictionary.Add throws if the same
-                // ID is still registered.
+                // ID is still registered. The output is read once the job is registered.
                 ConvertID = process.Id;
                 EncodeFileData.Add(ConvertID, EncodeFiles);
                 ErrorCode.Add(ConvertID, null);
@@ -1121,13 +1127,18 @@ namespace ViennaConv
                 elapsedTime.Add(ID, Stopwatch.StartNew());
                 RT2.Add(ID, RT);
                 FFMpegCommands.Add(ID, (process.StartInfo.Arguments.ToString() + Environment.NewLine));
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
             }
             catch
             {
                ConveringErrors();
                FFConverting[ID] = false;
                EncodeFinished[ID] = true;
-               elapsedTime[ID].Stop();
+               if (elapsedTime.ContainsKey(ID))
+               {
+                   elapsedTime[ID].Stop();
+               }
             }
         }
 
@@ -1191,6 +1202,7 @@ namespace ViennaConv
                     }
                 }
             }
+            FFmpegProcessOut.Clear();
         }
 
         /// <summary>
@@ -1415,7 +1427,8 @@ namespace ViennaConv
                     // Splitting on the characters 'k' and 'B' leaves the digits, so "2048kB"
                     // becomes "2048".
                     string[] split1 = Regex.Split(kbs, @"[\s,kB]+");
-                    double kbstomb = double.Parse(split1[0].ToString()) / 1024;
+                    // A line without a size figure ("size=N/A", a first pass) counts as 0 kB.
+                    double kbstomb = (kbs == "" ? 0 : double.Parse(split1[0].ToString())) / 1024;
                     FFFilesize[ID] = String.Format("{0:0.000}", kbstomb) + " MB";
 
                     //FFMpeg-nek van progressa
