@@ -78,24 +78,47 @@ namespace ViennaTests
 
             Assert.Equal(new[] { page, "Test Clip", "3", site.Url + "thumb.png" }, Youtube.Infodata[Info(page)]);
             Assert.Equal(new[] { site.Url + "missing.mp4" }, Youtube.Infodata[Info(site.Url + "missing.mp4")]);
+
+            Youtube.IsThumbnail = false;
+            Assert.Equal(new[] { page, "Test Clip", "3" }, Youtube.Infodata[Info(page)]);
+
+            // A downloader that cannot start still ends the query, with the URL alone.
+            Youtube.YoutubePath = "no-such-downloader";
+            try
+            {
+                Assert.Equal(new[] { page }, Youtube.Infodata[Info(page)]);
+            }
+            finally
+            {
+                Youtube.YoutubePath = "yt-dlp";
+            }
         }
 
         [Fact]
         public void YoutubeVideoResInfo_ListsTheFormats()
         {
-            Youtube.AviableFormats.Clear();
-            new Youtube().YoutubeVideoResInfo(site.Url + "page.html");
-            Media.Until(() => Youtube.AviableFormats.Any(line => line.StartsWith("mp4 ") && line.Contains("http")));
+            var youtube = new Youtube();
+            for (int query = 0; query < 2; query++)
+            {
+                Youtube.AviableFormats.Clear();
+                youtube.YoutubeVideoResInfo(site.Url + "page.html");
+                Media.Until(() => Youtube.AviableFormats.Any(line => line.StartsWith("mp4 ") && line.Contains("http")));
+                Thread.Sleep(1000);
+                // The second query lists its own formats alone.
+                Assert.Single(Youtube.AviableFormats, line => line.StartsWith("mp4 "));
+            }
         }
 
-        string Download(string folder)
+        string Download(string folder, string page = "page.html")
         {
             string output = Path.Combine(Media.Dir, folder) + "/";
             var done = new ManualResetEventSlim();
             var youtube = new Youtube();
             youtube.YouTubeEnd += (s, e) => done.Set();
-            youtube.YoutubeDownload(site.Url + "page.html", output);
+            youtube.YoutubeDownload(site.Url + page, output);
             Media.Wait(done);
+            // The end message is set right after the end event.
+            Media.Until(() => Youtube.YoutubeConvertMSG[Youtube.YTDownID] == "Kész!" || Youtube.YoutubeConvertMSG[Youtube.YTDownID] == "Hiba!");
             return output + "Test Clip";
         }
 
@@ -106,6 +129,9 @@ namespace ViennaTests
             Youtube.IsOriginal = false;
             Youtube.VideoFormat = Youtube.VideoFormats.MKV;
             Assert.Equal("h264,vorbis|3", Media.Probe(Download("recoded") + ".mkv"));
+            // The last progress line, "100.0%", counts as done.
+            Assert.Equal(100, Youtube.YTProgress[Youtube.YTDownID]);
+            Assert.Equal("Kész!", Youtube.YoutubeConvertMSG[Youtube.YTDownID]);
 
             Youtube.VideoFormat = Youtube.VideoFormats.BEST;
             Assert.Equal("h264,aac|3", Media.Probe(Download("best") + ".mp4"));
@@ -114,10 +140,33 @@ namespace ViennaTests
             Youtube.AudioFormat = Youtube.AudioFormats.MP3;
             Assert.Equal("mp3|3", Media.Probe(Download("audio") + ".mp3"));
 
+            // Audio alone cleared the video format: the next video is saved as served.
+            Youtube.OnlyAudio = false;
+            Assert.Equal("h264,aac|3", Media.Probe(Download("after-audio") + ".mp4"));
+
             Youtube.OnlyAudio = false;
             Youtube.IsOriginal = true;
             Assert.Equal("h264,aac|3", Media.Probe(Download("original") + ".mp4"));
             Youtube.IsOriginal = false;
+        }
+
+        [Fact]
+        public void YoutubeDownload_AFailureIsShownAsAnError()
+        {
+            Download("failed", "missing.mp4");
+            Assert.Equal("Hiba!", Youtube.YoutubeConvertMSG[Youtube.YTDownID]);
+
+            // A downloader that cannot start gives no id.
+            Youtube.YoutubePath = "no-such-downloader";
+            try
+            {
+                new Youtube().YoutubeDownload(site.Url + "page.html", Media.Dir + "/");
+            }
+            finally
+            {
+                Youtube.YoutubePath = "yt-dlp";
+            }
+            Assert.Equal(0, Youtube.YTDownID);
         }
     }
 }

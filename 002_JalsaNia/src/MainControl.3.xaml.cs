@@ -204,10 +204,11 @@ namespace JalsaNia {
             CheckedCounter();
             ListViewItemsCounter();
 
+            // Each call makes a new Youtube instance and attaches its own info handler, before
+            // the query can end.
+            yt.YouTubeInfoEnd += new EventHandler<ViennaEncoderYoutube.Youtube.ListEventArgs>(YoutubeInfoEvent);
             // videó infó betöltése
             yt.VideoInfo(url);
-            // Each call makes a new Youtube instance and attaches its own info handler.
-            yt.YouTubeInfoEnd += new EventHandler<ViennaEncoderYoutube.Youtube.ListEventArgs>(YoutubeInfoEvent);
             // YTURL always holds the URL added last.
             YTURL = url;
         }

@@ -205,23 +205,30 @@ namespace ViennaEncoderYoutube
                 videoInfo.ErrorDataReceived += new DataReceivedEventHandler(videoInfo_DataReceived);
                 videoInfo.Exited += new EventHandler(youTubeInfo_Exited);
                 videoInfo.Start();
-                videoInfo.BeginOutputReadLine();
-                videoInfo.BeginErrorReadLine();
                 List<String> list = new List<String>();
                 list.Add(URL);
                 // The list is keyed by process id and its first element is the URL. Information()
                 // reads index 0 as the URL and the later items as output lines, in arrival order.
-                // The entry is added after Start(), so lines that arrive before this point find no
-                // key; the catch in videoInfo_DataReceived drops them.
-                InfoOut.Add(videoInfo.Id, list);
+                // The output is read once the entry is there, so no line is lost.
+                InfoOut[videoInfo.Id] = list;
+                videoInfo.BeginOutputReadLine();
+                videoInfo.BeginErrorReadLine();
             }
             catch
             {
+                // The program could not start: the caller still learns of the end, with the URL alone.
+                Infodata[0] = new List<string> { URL };
+                if (YouTubeInfoEnd != null)
+                {
+                    YouTubeInfoEnd(this, new ListEventArgs(0));
+                }
             }
         }
 
         public void YoutubeVideoResInfo(string URL)
         {
+            // Each query reads its own output only.
+            AviableFormatList.Clear();
             try
             {
                 Process YoutubeVideoRes = new Process();
@@ -287,8 +294,7 @@ namespace ViennaEncoderYoutube
             if (OnlyAudio == true)
             {
                 // In audio-only mode this clears the static VideoFormat for all later calls. Video
-                // mode afterwards therefore passes an empty recode target unless VideoFormat is
-                // set again.
+                // mode afterwards then recodes nothing unless VideoFormat is set again.
                 VideoFormat = "";
                 videoformat = "";
                 string cover = "--embed-thumbnail --postprocessor-args " + macska + "-id3v2_version 3" + macska + " ";
@@ -307,7 +313,7 @@ namespace ViennaEncoderYoutube
             {
                 format = "--audio-format " + AudioFormat + " ";
                 audioBitrate = "--audio-quality " + AudioBitrate + " ";
-                videoformat = "--recode-video " + VideoFormat + " ";
+                videoformat = VideoFormat != "" ? "--recode-video " + VideoFormat + " " : "";
                 // With BEST, the site's best single format is taken and no recode or audio options
                 // are passed.
                 if (VideoFormat == VideoFormats.BEST)
@@ -349,29 +355,30 @@ namespace ViennaEncoderYoutube
                 myProcess.Exited += new EventHandler(myProcess_Exited);
                 //Process start
                 myProcess.Start();
-                myProcess.BeginOutputReadLine();
-                myProcess.BeginErrorReadLine();
                 // Every per-ID dictionary is filled under the process id. YTInfo and
-                // myProcess_Exited index them directly and would throw without these entries. The
-                // entries are added only after Start(), so an early output line can reach YTInfo
-                // before they exist. Add also throws if an old entry with the same id was not
-                // removed through DeleteIDInfo.
-                YoutubeDict.Add(myProcess.Id, "");
-                YoutubeConvertMSG.Add(myProcess.Id, WaitString);
+                // myProcess_Exited index them directly and would throw without these entries, so
+                // the output is read only once they are there. An id that an earlier download
+                // had starts afresh.
+                YoutubeDict[myProcess.Id] = "";
+                YoutubeConvertMSG[myProcess.Id] = WaitString;
                 // This holds only the most recently started download. Concurrent downloads must be
                 // tracked through their own ids.
                 YTDownID = myProcess.Id;
-                YTProgress.Add(myProcess.Id, 0);
-                YoutubeConvertInfo.Add(myProcess.Id, "");
-                YoutubeDownSpeed.Add(myProcess.Id, "");
-                YoutubeFilesize.Add(myProcess.Id, "");
-                YoutubeRemain.Add(myProcess.Id, "");
-                YTIsNoData.Add(myProcess.Id, false);
-                DownloadEnd.Add(myProcess.Id, false);
+                YTProgress[myProcess.Id] = 0;
+                YoutubeConvertInfo[myProcess.Id] = "";
+                YoutubeDownSpeed[myProcess.Id] = "";
+                YoutubeFilesize[myProcess.Id] = "";
+                YoutubeRemain[myProcess.Id] = "";
+                YTIsNoData[myProcess.Id] = false;
+                DownloadEnd[myProcess.Id] = false;
                 SWCommands = myProcess.StartInfo.Arguments;
+                myProcess.BeginOutputReadLine();
+                myProcess.BeginErrorReadLine();
             }
             catch
             {
+                // The program could not start: no id (0) is the caller's notice.
+                YTDownID = 0;
             }
         }
         #endregion
@@ -387,9 +394,13 @@ namespace ViennaEncoderYoutube
             Process myProcess = (Process)sender;
             YouTubeEnding(myProcess.Id);
             DownloadEnd[myProcess.Id] = true;
-            // A file that was already downloaded keeps its message. Any other exit, including an
-            // error, is shown as finished.
-            if (YoutubeConvertMSG[myProcess.Id] != AlreadyString)
+            // A file that was already downloaded keeps its message, a failed run is shown as an
+            // error, any other exit as finished.
+            if (myProcess.ExitCode != 0)
+            {
+              YoutubeConvertMSG[myProcess.Id] = ErrorString;
+            }
+            else if (YoutubeConvertMSG[myProcess.Id] != AlreadyString)
             {
               YoutubeConvertMSG[myProcess.Id] = EndString;
             }
@@ -427,9 +438,9 @@ namespace ViennaEncoderYoutube
                 if (YoutubeDict[ID].Length > 0)
                 {
                     test = YoutubeDict[ID];
-                    // A warning line sets the error status, but later checks on the same line can
-                    // still overwrite the message.
-                    if (test.Contains("Warning:"))
+                    // A warning line ("WARNING:") sets the error status, but later checks on the
+                    // same line can still overwrite the message.
+                    if (test.IndexOf("Warning:", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         test = YoutubeDict[ID];
                         YoutubeConvertMSG[ID] = ErrorString;
@@ -470,7 +481,7 @@ namespace ViennaEncoderYoutube
                     }
 
                     //yt-dl Percent
-                    string pattern = "\\d{1,2}\\.\\d%";
+                    string pattern = "\\d{1,3}\\.\\d%";
                     Regex mRegExpr = new Regex(pattern,
                     RegexOptions.IgnoreCase);
                     Match mMatched = mRegExpr.Match(test);
@@ -517,8 +528,9 @@ namespace ViennaEncoderYoutube
         /// <summary>
         /// This builds Infodata[ID] from the collected output: URL, name, then duration and
         /// thumbnail when enough lines arrived. A leading WARNING line shifts every field down by
-        /// one index. It throws if ID was never added to InfoOut, or if the list holds only the
-        /// URL; youTubeInfo_Exited swallows both, and then YouTubeInfoEnd is not raised.
+        /// one index. Output without a line after the URL is taken as an error. It throws if ID
+        /// was never added to InfoOut; youTubeInfo_Exited swallows that, and then YouTubeInfoEnd
+        /// is not raised.
         /// </summary>
         private void Information(int ID)
         {
@@ -529,13 +541,11 @@ namespace ViennaEncoderYoutube
             {
                 line = InfoOut[ID][0];
                 Data.Add(line);
-                // Add throws if Infodata already holds this ID. DeleteIDInfo must run before a new
-                // query that reuses the same process id.
-                Infodata.Add(ID, Data);
-                // Contains is called before the null check, so the null check never protects
-                // anything. Collected lines are never null or empty, because
-                // videoInfo_DataReceived filters them.
-                if (InfoOut[ID][1].Contains("WARNING:") && (InfoOut[ID][1] != null))
+                // A query that reuses an earlier query's process id starts afresh.
+                Infodata[ID] = Data;
+                // Collected lines are never null or empty, because videoInfo_DataReceived filters
+                // them.
+                if (InfoOut[ID].Count > 2 && InfoOut[ID][1].Contains("WARNING:"))
                 {
                     VideoName = InfoOut[ID][2];
                     if (IsThumbnail == true)
@@ -547,10 +557,15 @@ namespace ViennaEncoderYoutube
                             VideoDuration = InfoOut[ID][4];
                         }
                     }
+                    else if (InfoOut[ID].Count > 3)
+                    {
+                        VideoDuration = InfoOut[ID][3];
+                    }
                 }
                 else
                 {
-                    if (InfoOut[ID][1].Contains("ERROR:") && (InfoOut[ID][1] != null))
+                    // No line, or a warning alone, after the URL is an error too.
+                    if (InfoOut[ID].Count < 2 || InfoOut[ID][1].Contains("ERROR:") || InfoOut[ID][1].Contains("WARNING:"))
                     {
                         Error = true;
                         // With an error the list holds only the URL, and subscribers are notified
@@ -577,16 +592,22 @@ namespace ViennaEncoderYoutube
                             VideoDuration = InfoOut[ID][3];
                         }
                     }
+                    else if (InfoOut[ID].Count >= 3)
+                    {
+                        // Without thumbnails the line after the name is the duration.
+                        VideoDuration = InfoOut[ID][2];
+                    }
                 }
                 // Duration is added before the thumbnail, so consumers of Infodata get the order
-                // URL, name, duration, thumbnail. The thumbnail is added whenever there are 3 or
-                // more items, even when ThumbnailUrl was left over from an earlier query.
+                // URL, name, duration, thumbnail; without thumbnails, URL, name, duration. The
+                // thumbnail is added whenever there are 3 or more items, even when ThumbnailUrl
+                // was left over from an earlier query.
                 Infodata[ID].Add(VideoName);
-                if (InfoOut[ID].Count >= 4)
+                if (InfoOut[ID].Count >= 4 || (IsThumbnail == false && InfoOut[ID].Count >= 3))
                 {
                     Infodata[ID].Add(VideoDuration);
                 }
-                if (InfoOut[ID].Count >= 3)
+                if (IsThumbnail == true && InfoOut[ID].Count >= 3)
                 {
                     Infodata[ID].Add(ThumbnailUrl);
                 }
@@ -609,8 +630,7 @@ namespace ViennaEncoderYoutube
 
         /// <summary>
         /// This keeps every line after the first "[info]" line, except the header row, and appends
-        /// them to the static AviableFormats list. Nothing is cleared here, so repeated queries
-        /// accumulate entries.
+        /// them to the static AviableFormats list, which the caller clears between queries.
         /// </summary>
         private void youTubeResInfo_Exited(object sender, EventArgs e)
         {
