@@ -1101,11 +1101,11 @@ namespace ViennaConv
                 process.Exited += ffmpegProcess_Exited;
                 process.Start();
 
-                // The process ID keys every per-job dictionary. Dictionary.Add throws if the same
-                // ID is still registered. The output is read once the job is registered.
+                // The process ID keys every per-job dictionary; an ID that an earlier job had starts
+                // afresh. The output is read once the job is registered.
                 ConvertID = process.Id;
-                EncodeFileData.Add(ConvertID, EncodeFiles);
-                ErrorCode.Add(ConvertID, null);
+                EncodeFileData[ConvertID] = EncodeFiles;
+                ErrorCode[ConvertID] = null;
                 // When a retry was started from the error handler, the failed job's ID is linked
                 // to the new ID, so the UI can follow the retry.
                 if (LasterrorID > 0)
@@ -1113,7 +1113,7 @@ namespace ViennaConv
                     ErrorID[LasterrorID] = ConvertID;
                     LasterrorID = 0;
                 }
-                FFMpegDict.Add(process.Id, new List<string> { "Elinditva: " + process.Id.ToString() + " Fájlnév: " + FileOutfileName });
+                FFMpegDict[process.Id] = new List<string> { "Elinditva: " + process.Id.ToString() + " Fájlnév: " + FileOutfileName };
                 FFConvertLenght2[process.Id] = FFLenghToString;
                 FFProgressMax[process.Id] = setProgressMax;
                 FFMpegOutFilename[process.Id] = nevpath;
@@ -1124,9 +1124,9 @@ namespace ViennaConv
                 // same timer object.
                 RT.Start();
                 ID = process.Id;
-                elapsedTime.Add(ID, Stopwatch.StartNew());
-                RT2.Add(ID, RT);
-                FFMpegCommands.Add(ID, (process.StartInfo.Arguments.ToString() + Environment.NewLine));
+                elapsedTime[ID] = Stopwatch.StartNew();
+                RT2[ID] = RT;
+                FFMpegCommands[ID] = (process.StartInfo.Arguments.ToString() + Environment.NewLine);
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
             }
@@ -1639,27 +1639,28 @@ namespace ViennaConv
                 process.ErrorDataReceived += join_DataReceived;
                 process.Exited += VideoJoin_Exited;
                 process.Start();
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
 
+                // As in StartConverting, the output is read once the job is registered.
                 ConvertID = process.Id;
 
                 RT.Start();
-                elapsedTime.Add(ConvertID, Stopwatch.StartNew());
-                RT2.Add(ConvertID, RT);
+                elapsedTime[ConvertID] = Stopwatch.StartNew();
+                RT2[ConvertID] = RT;
 
                 FFProgressMax[process.Id] = mediatime;
                 FFProgressKnow[process.Id] = true;
-                ErrorCode.Add(ConvertID, null);
+                ErrorCode[ConvertID] = null;
                 if (LasterrorID > 0)
                 {
                     ErrorID[LasterrorID] = ConvertID;
                     LasterrorID = 0;
                 }
 
-                FFMpegDict.Add(process.Id, new List<string> { "Elinditva: " + process.Id.ToString() + " Fájlnév: " + FileName });
+                FFMpegDict[process.Id] = new List<string> { "Elinditva: " + process.Id.ToString() + " Fájlnév: " + FileName };
 
                 FFJoin[process.Id] = true;
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
             }
         }
 
