@@ -188,6 +188,8 @@ namespace JalsaNia
                                 string downloadUrl = ini.IniReadValue("Updates", "YoutubeDLURLFile") + ini.IniReadValue("Updates", "YoutubeDLVersion") + "/youtube-dl.exe";
                                 try
                                 {
+                                    // A malformed address throws here, where the catch sees it.
+                                    Uri downloadUri = new Uri(downloadUrl);
                                     if (!downloadStarting)
                                     {
                                         thread = new Thread(() =>
@@ -196,7 +198,7 @@ namespace JalsaNia
                                             WebClient webclient = new WebClient();
                                             webclient.DownloadProgressChanged += client_DownloadProgressChanged1;
                                             webclient.DownloadFileCompleted += client_DownloadFileCompleted1;
-                                            webclient.DownloadFileAsync(new Uri(downloadUrl), RootPath + "\\Codecs\\Youtube\\youtube-dl.exe");
+                                            webclient.DownloadFileAsync(downloadUri, RootPath + "\\Codecs\\Youtube\\youtube-dl.exe");
                                         });
                                         downloadStarting = true;
                                         CheckProgressBar.Value = 0;
@@ -261,13 +263,14 @@ namespace JalsaNia
                                 string downloadUrl = ini.IniReadValue("Updates", "YoutubeDLURLFile") + ini.IniReadValue("Updates", "YoutubeDLVersion") + "/youtube-dl.exe";
                                 try
                                 {
+                                    Uri downloadUri = new Uri(downloadUrl);
                                     thread = new Thread(() =>
                                     {
                                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                                         WebClient webclient = new WebClient();
                                         webclient.DownloadProgressChanged += client_DownloadProgressChanged1;
                                         webclient.DownloadFileCompleted += client_DownloadFileCompleted1;
-                                        webclient.DownloadFileAsync(new Uri(downloadUrl), RootPath + "\\Codecs\\Youtube\\youtube-dl.exe");
+                                        webclient.DownloadFileAsync(downloadUri, RootPath + "\\Codecs\\Youtube\\youtube-dl.exe");
                                     });
                                     downloadStarting = true;
                                     CheckProgressBar.Value = 0;
@@ -311,7 +314,12 @@ namespace JalsaNia
         {
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                if (new System.IO.FileInfo(RootPath + "\\Codecs\\Youtube\\youtube-dl.exe").Length == 0)
+                // A failed, cut off or empty download leaves no file behind.
+                if (e.Error != null || e.Cancelled)
+                {
+                    MessageBox.Show("Nem tölthető le az alábbi fájl: " + "Codecs\\Youtube\\youtube-dl.exe", "Letöltési Hiba");
+                }
+                if (File.Exists(RootPath + "\\Codecs\\Youtube\\youtube-dl.exe") && (e.Error != null || e.Cancelled || new System.IO.FileInfo(RootPath + "\\Codecs\\Youtube\\youtube-dl.exe").Length == 0))
                 {
                     System.IO.File.Delete(RootPath + "\\Codecs\\Youtube\\youtube-dl.exe");
                 }
@@ -337,7 +345,8 @@ namespace JalsaNia
             Regex SuppR = new Regex(@"\d+$");
             string noRevision = SuppR.Replace(s, "");
             string noTrim = noRevision.TrimEnd(noRevision[(noRevision.Length - 1)]);
-            string edit_phrase = noTrim.TrimEnd('.', '0');
+            // Trailing zero parts go ("2.0.0" is shown as "2"), the zero of a number stays ("1.10").
+            string edit_phrase = Regex.Replace(noTrim, @"(\.0)+$", "");
             BetaLabel.Content = thisMinor + Assembly.GetExecutingAssembly().GetName().Version.Revision.ToString();
             VersionLabel.Content = edit_phrase;
             thisVersion = edit_phrase;

@@ -247,7 +247,10 @@ namespace JalsaNia
         public static void MainVersionNowCheck()
         {
             backgroundWorker1.WorkerSupportsCancellation = true;
+            // Each handler is attached once, however often the check runs.
+            backgroundWorker1.DoWork -= backgroundWorker1_DoWork;
             backgroundWorker1.DoWork += backgroundWorker1_DoWork;
+            backgroundWorker1.RunWorkerCompleted -= backgroundWorker1_RunWorkerCompleted;
             backgroundWorker1.RunWorkerCompleted += backgroundWorker1_RunWorkerCompleted;
             backgroundWorker1.RunWorkerAsync();
         }
@@ -260,6 +263,7 @@ namespace JalsaNia
             //We need to check the time when we search for an update
             //The time can be 1 month / 1 week / always
             backgroundWorker1.WorkerSupportsCancellation = true;
+            backgroundWorker1.DoWork -= backgroundWorker1_DoWork;
             backgroundWorker1.DoWork += backgroundWorker1_DoWork;
 
 
@@ -362,6 +366,12 @@ namespace JalsaNia
         /// </summary>
         private static void UpdateClick(object sender, RoutedEventArgs e)
         {
+            // The installer that is run is taken over HTTPS only.
+            if (!downloadUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                MessageBox.Show("Nem tölthető le az alábbi fájl: " + downloadUrl, "Letöltési Hiba");
+                return;
+            }
 
             Thread downloadThread = new Thread(() =>
             {
@@ -417,6 +427,12 @@ namespace JalsaNia
             
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
+                // A failed or cancelled download starts nothing.
+                if (e.Error != null || e.Cancelled)
+                {
+                    MessageBox.Show("Nem tölthető le az alábbi fájl: " + downloadUrl, "Letöltési Hiba");
+                    return;
+                }
                 if (ini.IniReadValue("Settings", "Portable") != "" && ini.IniReadValue("Settings", "Portable") == "true")
                 {
                     if (architecture.UnmanagedDllIs64Bit(System.Reflection.Assembly.GetExecutingAssembly().Location) == true)
@@ -477,7 +493,11 @@ namespace JalsaNia
         public static void Cancel()
         {
             backgroundWorker1.CancelAsync();
-            _resetEvent.WaitOne();
+            // DoWork sets the event as it ends; an idle worker has nothing to wait for.
+            if (backgroundWorker1.IsBusy)
+            {
+                _resetEvent.WaitOne();
+            }
         }
 
         private static void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
@@ -490,7 +510,7 @@ namespace JalsaNia
             }
             else
             {
-                udpateIni = "http://updates.example/download/viennaUpdate.vuf";
+                udpateIni = "https://updates.example/download/viennaUpdate.vuf";
             }
 
             try
@@ -508,6 +528,12 @@ namespace JalsaNia
                 WebClient())
                 {
                     var json = new Uri(udpateIni);
+                    // The update data names the installer and its switches, so it is read over
+                    // HTTPS only.
+                    if (json.Scheme != Uri.UriSchemeHttps)
+                    {
+                        throw new WebException(udpateIni);
+                    }
                     wc.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(client_updateiniCompleted);
                     wc.DownloadFileAsync(
                     json,
@@ -526,10 +552,18 @@ namespace JalsaNia
             {
                 backgroundWorker1.CancelAsync();
             }
+            _resetEvent.Set();
         }
 
         private static void client_updateiniCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            // A failed download is an update error, as in DoWork.
+            if (e.Error != null || e.Cancelled)
+            {
+                UpdateError = true;
+                success = false;
+                return;
+            }
           
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
@@ -633,7 +667,7 @@ namespace JalsaNia
                 var csr = new Regex(@"\d+$");
                 var majorVersion1 = csr.Replace(oldVersion, "");
                 string majorVersion2 = majorVersion1.TrimEnd(majorVersion1[majorVersion1.Length - 1]);
-                string majorVersion3 = majorVersion2.TrimEnd('.', '0');
+                string majorVersion3 = Regex.Replace(majorVersion2, @"(\.0)+$", "");
                 string latestrevision = "";
                 if (newVersion.Revision > 0 && newVersion.Revision > -1)
                 {
@@ -790,7 +824,10 @@ namespace JalsaNia
             backgroundWorkerAddons.WorkerSupportsCancellation = true;
             if (!backgroundWorkerAddons.IsBusy)
             {
+                // Each handler is attached once, however often the check runs.
+                backgroundWorkerAddons.DoWork -= backgroundWorkerAddons_DoWork;
                 backgroundWorkerAddons.DoWork += backgroundWorkerAddons_DoWork;
+                backgroundWorkerAddons.RunWorkerCompleted -= backgroundWorkerAddons_RunWorkerCompleted;
                 backgroundWorkerAddons.RunWorkerCompleted += backgroundWorkerAddons_RunWorkerCompleted;
                 backgroundWorkerAddons.RunWorkerAsync();
             }
@@ -1007,6 +1044,14 @@ namespace JalsaNia
         public static event EventHandler ffDownloadEnd;
         private static void client_ffDownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            // A failed download leaves the add-on as it was and shows the error.
+            if (e.Error != null || e.Cancelled)
+            {
+                FFAddonsUpdateError = true;
+                if (ffDownloadEnd != null)
+                    ffDownloadEnd(null, EventArgs.Empty);
+                return;
+            }
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 var archive = SharpCompress.Archives.SevenZip.SevenZipArchive.Open(temp + "\\vienna-encoder\\Update\\FFMpeg.7z");
@@ -1114,6 +1159,13 @@ namespace JalsaNia
 
         private static void client_mediainfoDownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                MEDAddonsUpdateError = true;
+                if (mediainfoDownloadEnd != null)
+                    mediainfoDownloadEnd(null, EventArgs.Empty);
+                return;
+            }
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 var archive = SharpCompress.Archives.SevenZip.SevenZipArchive.Open(temp + "\\vienna-encoder\\Update\\MediaInfo.7z");
