@@ -75,7 +75,11 @@ namespace JalsaNia
         /// </summary>
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            FileAddEvent();
+            // A file that could not be read is not handed on.
+            if (e.Error == null)
+            {
+                FileAddEvent();
+            }
             worker.Dispose();
             // With FileCount of zero the first file is still read, because loading always starts
             // the worker.
@@ -110,10 +114,6 @@ namespace JalsaNia
             string fd = Path.GetFileName(file);
             outputName = Path.GetFileNameWithoutExtension(file);
             FilePath = Path.GetFullPath(file);
-            // This gets the duration left from the previous file, since durationinfo is set
-            // further down; for the first file it is null.
-            ViennaConv.VideoThumb.ThumbnailCreate(FilePath, durationinfo);
-            VidThumb = ViennaConv.VideoThumb.ThumbPath;
             Thread.Sleep(100);
             MediaInfoLib.MediaInfo mi = new MediaInfoLib.MediaInfo();
             mi.Open(Path.GetFullPath(file));
@@ -146,7 +146,9 @@ namespace JalsaNia
             {
                 AudIcon = "Hidden";
             }
-            VidThumb = "";
+            // The thumbnail is taken with this file's own duration, read above.
+            ViennaConv.VideoThumb.ThumbnailCreate(FilePath, durationinfo);
+            VidThumb = ViennaConv.VideoThumb.ThumbPath;
             if (!File.Exists(ViennaConv.VideoThumb.ThumbPath))
             {
                 VidThumb = "pack://application:,,,/ViennaResources;Component/Images/NoAvailableThumbnail.png";

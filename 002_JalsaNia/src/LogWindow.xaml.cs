@@ -28,6 +28,8 @@ namespace JalsaNia
         public bool Scroll;
         string temp = Path.GetTempPath();
         DispatcherTimer timer = new DispatcherTimer();
+        // How many of the job's lines the log shows.
+        int shown = 0;
         public LogWindow()
         {
             this.InitializeComponent();
@@ -44,21 +46,23 @@ namespace JalsaNia
             // the lookup throws.
             if (FFMPEG.FFMpegDict.Count > 0)
             {
-                for (int i = 0; i < FFMPEG.FFMpegDict[ID].Count(); i++)
+                for (; shown < FFMPEG.FFMpegDict[ID].Count(); shown++)
                 {
-                    LogText.Inlines.Add(FFMPEG.FFMpegDict[ID][i] + "\n");
+                    LogText.Inlines.Add(FFMPEG.FFMpegDict[ID][shown] + "\n");
                 }
                 timer.Start();
             }
         }
 
         /// <summary>
-        /// Each second appends only the latest line, so lines added faster than once a second are
-        /// skipped and an unchanged line repeats.
+        /// Each second appends the lines that came since the last tick, each once.
         /// </summary>
         void timer_Tick(object sender, EventArgs e)
         {
-            LogText.Inlines.Add(FFMPEG.FFMpegDict[ID].Last() + "\n");
+            for (; shown < FFMPEG.FFMpegDict[ID].Count(); shown++)
+            {
+                LogText.Inlines.Add(FFMPEG.FFMpegDict[ID][shown] + "\n");
+            }
             // With "Napló görgetése" on, the newest line stays in view.
             if (Scroll)
             {

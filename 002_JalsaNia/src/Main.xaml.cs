@@ -44,31 +44,41 @@ namespace JalsaNia
         
             // This is set before the kills, so it is already true when the encoder processes end.
             UserAbort = true;
-            // This matches every process on the machine named "ffmpeg", not only the ones this
-            // window started. Each match is killed, and the list is cleared, the bar reset and the
-            // dialog shown once for every killed process. With no ffmpeg running, nothing here
-            // happens.
+            // Only the encoders this program started (the jobs FFMPEG keeps) are killed; one that
+            // has already ended, or may not be killed, is passed over. Then the list is cleared,
+            // the bar reset and the dialog shown once. With no job running, nothing here happens.
+            bool stopped = false;
             foreach (Process proc in AllID)
             {
-                if (proc.ProcessName == "ffmpeg")
+                if (proc.ProcessName == "ffmpeg" && FFMPEG.FFMpegDict.ContainsKey(proc.Id))
                 {
-                    proc.Kill();
-                    statusprocess = 1;
-                    // The queue is cleared only when the setting is exactly the string "true".
-                    if (ini.IniReadValue("Settings", "EmptyListStopButton") == "true")
+                    try
                     {
-                        listView1.Items.Clear();
+                        proc.Kill();
+                        stopped = true;
                     }
-                    progressBar1.Maximum = 100;
-                    progressBar1.Value = 0;
-                    var dialog = new WPFTaskDialog("Figyelmeztetés", "A konvertálást a felhasználó megszakította!",
-                                                "Konvertálás Kész (Megszakítva!)",
-                                                 WPFTaskDialog.Icons.SecurityWarning) {cancelButton = {Content = "OK"}};
-                    // Owning the dialog to this window keeps it in front of the window and modal
-                    // to it.
-                    dialog.Owner=Window.GetWindow(this);
-                    dialog.ShowDialog();
+                    catch (Exception)
+                    {
+                    }
                 }
+            }
+            if (stopped)
+            {
+                statusprocess = 1;
+                // The queue is cleared only when the setting is exactly the string "true".
+                if (ini.IniReadValue("Settings", "EmptyListStopButton") == "true")
+                {
+                    listView1.Items.Clear();
+                }
+                progressBar1.Maximum = 100;
+                progressBar1.Value = 0;
+                var dialog = new WPFTaskDialog("Figyelmeztetés", "A konvertálást a felhasználó megszakította!",
+                                            "Konvertálás Kész (Megszakítva!)",
+                                             WPFTaskDialog.Icons.SecurityWarning) {cancelButton = {Content = "OK"}};
+                // Owning the dialog to this window keeps it in front of the window and modal
+                // to it.
+                dialog.Owner=Window.GetWindow(this);
+                dialog.ShowDialog();
             }
         }
         //ExitRibbonMenu
@@ -919,8 +929,8 @@ namespace JalsaNia
             AllFinish = false;
             ViennaConv.FFMPEG.DeleteTMP = false;
             // int.Parse throws if the setting holds something that is not a number. The fallback
-            // value 2 is used only when the read returns null.
-            if (ini.IniReadValue("Settings", "FileOverWrite") != null)
+            // value 2 is used when the setting is missing (the read returns "").
+            if (ini.IniReadValue("Settings", "FileOverWrite") != "")
             {
                 ViennaConv.FFMPEG.OutfileAccess = int.Parse(ini.IniReadValue("Settings", "FileOverWrite"));
             }

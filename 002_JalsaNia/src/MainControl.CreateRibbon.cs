@@ -30,7 +30,7 @@ namespace JalsaNia
             {
                 try
                 {
-                    if (ContainerCombobox.Text != null || ContainerCombobox.Text != "")
+                    if (ContainerCombobox.Text != null && ContainerCombobox.Text != "")
                     {
                         if (videoContainerList.IsEnabled == true)
                         {
@@ -39,12 +39,12 @@ namespace JalsaNia
                             LastVideoContainer = SettingsPreload.ContainerName;
                         }
                     }
-                    if (ResCombobox.Text != null || ResCombobox.Text != "")
+                    if (ResCombobox.Text != null && ResCombobox.Text != "")
                     {
                         SettingsPreload.ResolutionName = ResCombobox.Text;
                         FFMPEG.Resolution = ResolutionSel.SelectedValue.ToString();
                     }
-                    if (ribbonVidBitrate.Text != null || ribbonVidBitrate.Text != "")
+                    if (ribbonVidBitrate.Text != null && ribbonVidBitrate.Text != "")
                     {
                         SettingsPreload.VBitrateName = ribbonVidBitrate.Text;
                         FFMPEG.VBitrate = VBitrateSel.SelectedValue.ToString();
@@ -99,7 +99,7 @@ namespace JalsaNia
                         // Selecting each row makes its data object reachable through SelectedItem,
                         // so after the loop the last row stays selected.
                         listView1.SelectedIndex = i;
-                        listView1.SelectedItem = i;
+                        listView1.SelectedItem = listView1.Items[i];
                         // ListviewObject is a shared field, so after this loop it refers to the
                         // last row, and the audio handler later reads its size estimate from that
                         // row.
@@ -227,12 +227,12 @@ namespace JalsaNia
                         SettingsPreload.ABitrateName = ABCombobox.Text;
                         FFMPEG.ABitrate = ABitrateSel.SelectedValue.ToString();
                     }
-                    if (ASampleCb.Text != null || ASampleCb.Text != "")
+                    if (ASampleCb.Text != null && ASampleCb.Text != "")
                     {
                         SettingsPreload.ASampleName = ASampleCb.Text;
                         FFMPEG.Asample = ASampleSel.SelectedValue.ToString();
                     }
-                    if (ACcB.Text != null || ACcB.Text != "")
+                    if (ACcB.Text != null && ACcB.Text != "")
                     {
                         SettingsPreload.AChannelName = ACcB.Text;
                         FFMPEG.AChannels = AchannelSel.SelectedValue.ToString();

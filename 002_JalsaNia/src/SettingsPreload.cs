@@ -151,7 +151,8 @@ namespace JalsaNia
                 {
                     PresetName = Presetname.Item(0).InnerText;
                 }
-                if (PresetIconValue != null)
+                // A file without a PresetIcon element keeps the current icon.
+                if (PresetIconValue.Count > 0)
                 {
                     PresetIcon = PresetIconValue.Item(0).InnerText;
                 }
@@ -202,6 +203,8 @@ namespace JalsaNia
                     ColorspaceName = colorspace.Item(0).InnerText;
                     ViennaConv.FFMPEG.colorspace = colorspaceValue;
                 }
+                SubtitleName = qualitypreset.Item(0).InnerText;
+                ViennaConv.FFMPEG.subtitle = qualitypresetValue;
                 ViennaConv.FFMPEG.videoaspect = aspectratio.Item(0).InnerText;
                 if (copyvcodecs.Item(0).InnerText != "false")
                 {
@@ -316,7 +319,8 @@ namespace JalsaNia
                     {
                         PresetName = Presetname.Item(0).InnerText;
                     }
-                    if (PresetIconValue != null)
+                    // A file without a PresetIcon element keeps the current icon.
+                    if (PresetIconValue.Count > 0)
                     {
                         PresetIcon = PresetIconValue.Item(0).InnerText;
                     }
@@ -375,6 +379,8 @@ namespace JalsaNia
                         ColorspaceName = colorspace.Item(0).InnerText;
                         ViennaConv.FFMPEG.colorspace = colorspaceValue;
                     }
+                    SubtitleName = qualitypreset.Item(0).InnerText;
+                    ViennaConv.FFMPEG.subtitle = qualitypresetValue;
                     ViennaConv.FFMPEG.videoaspect = aspectratio.Item(0).InnerText;
                     if (copyvcodecs.Item(0).InnerText != "false")
                     {

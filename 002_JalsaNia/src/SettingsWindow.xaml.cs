@@ -1024,9 +1024,8 @@ namespace JalsaNia
             {
                 if (newvcodecs == true)
                 {
-                    // A new codec is appended to a fresh copy loaded from disk, not to xdoc. The
-                    // list rebuilt from xdoc does not include it until the window is opened again.
-                    // New entries get no CodecsExt element.
+                    // A new codec is appended to a fresh copy loaded from disk, which then becomes
+                    // xdoc, so later edits save it too. New entries get no CodecsExt element.
                     XDocument VcXdoc = XDocument.Load(RootPath + "\\Configs\\vcodecs.xml");
                     XElement VcCodecsList = new XElement("CodecsList");
 
@@ -1036,6 +1035,7 @@ namespace JalsaNia
                     // The root element must be named "Codecs", or Element returns null here.
                     VcXdoc.Element("Codecs").Add(VcCodecsList);
                     VcXdoc.Save(RootPath + "\\Configs\\vcodecs.xml");
+                    xdoc = VcXdoc;
 
                     newvcodecs = false;
                 }
@@ -1049,12 +1049,12 @@ namespace JalsaNia
                         foreach (var item in codecs)
                         {
                             // The name, parameters and extension of every matching entry are
-                            // overwritten, and the file is saved after each one. CodecsExt must
-                            // exist on the entry for the last two assignments.
+                            // overwritten, and the file is saved after each one. An entry without
+                            // CodecsExt gets one.
                             item.Element("CodecsName").Value = CtextBox1.Text;
                             item.Element("CodecsParam").Value = CtextBox2.Text;
-                            item.Element("CodecsExt").Value = CtextBox3.Text;
-                            item.Element("CodecsExt").FirstAttribute.Value = CtextBox4.Text;
+                            item.SetElementValue("CodecsExt", CtextBox3.Text);
+                            item.Element("CodecsExt").SetAttributeValue("Value", CtextBox4.Text);
 
                             xdoc.Save(RootPath + "\\Configs\\vcodecs.xml");
 
@@ -1071,7 +1071,7 @@ namespace JalsaNia
                 if (newacodecs == true)
                 {
                     // Audio works like video: new entries go to a freshly loaded copy of the file,
-                    // and edits go to xdoc2.
+                    // which then becomes xdoc2, and edits go to xdoc2.
                     XDocument AcXdoc = XDocument.Load(RootPath + "\\Configs\\acodecs.xml");
                     XElement AcCodecsList = new XElement("CodecsList");
 
@@ -1080,6 +1080,7 @@ namespace JalsaNia
 
                     AcXdoc.Element("Codecs").Add(AcCodecsList);
                     AcXdoc.Save(RootPath + "\\Configs\\acodecs.xml");
+                    xdoc2 = AcXdoc;
 
                     newacodecs = false;
                 }
@@ -1520,7 +1521,8 @@ namespace JalsaNia
             {
                 LogScrollCb.IsChecked = false;
             }
-            if (ini.IniReadValue("Settings", "FileOverWrite") != null)
+            // A missing setting reads as "" and leaves the window's default.
+            if (ini.IniReadValue("Settings", "FileOverWrite") != "")
             {
                 // The stored value is the index into Felülírás/Átnevezés/Kérdezés. int.Parse
                 // throws on text that is not an integer.

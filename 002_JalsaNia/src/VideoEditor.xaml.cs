@@ -338,12 +338,10 @@ namespace JalsaNia
                     if (videoPlayer.NaturalDuration.HasTimeSpan)
                     {
                         double Dur = this.videoPlayer.NaturalDuration.TimeSpan.TotalSeconds;
-                        // The selected value is written with a dot, and the dot is swapped for a
-                        // comma before Double.Parse, so parsing follows a comma-decimal culture.
-                        // Under a dot-decimal culture, "0.5" would become "0,5" and would not
-                        // parse as 0.5.
-                        string EfSEC2 = this.EffTimeSet2.SelectedValue.ToString().Replace(".", ",");
-                        double effsec2 = Double.Parse(EfSEC2);
+                        // The selected value is written with a dot, so it is read the same way
+                        // under any culture: "0.5" is 0.5.
+                        string EfSEC2 = this.EffTimeSet2.SelectedValue.ToString();
+                        double effsec2 = Double.Parse(EfSEC2, System.Globalization.CultureInfo.InvariantCulture);
                         // Fade-out starts the effect length before the end of the whole clip.
                         // Example: a 60 s video with 2 s gives st=58.
                         double ki = Dur - effsec2;
@@ -354,11 +352,12 @@ namespace JalsaNia
                     }
                     else return;
                 }
-                if (this.EffectID == 3)
+                // The colour effect follows its own toggle, whatever was checked last.
+                if ((bool)effToggleBt3.IsChecked)
                 {
                     EffBW = "hue=s=0";
                 }
-                if (this.EffectID == 4)
+                if ((bool)effToggleBt4.IsChecked)
                 {
                     EffSep = "-filter_complex colorchannelmixer=.393:.769:.189:0:.349:.686:.168:0:.272:.534:.131";
                 }
@@ -621,6 +620,11 @@ namespace JalsaNia
         #endregion
         private void Cut()
         {
+            // A cut needs its end after its start: a start mark alone makes none.
+            if (endTime <= startTime)
+            {
+                return;
+            }
            
             string fileName = System.IO.Path.GetFileNameWithoutExtension(this.FileNameText);
             string intend = "_szerk_";
@@ -696,18 +700,18 @@ namespace JalsaNia
                 // Fade-out is measured from the cut's own length, not from the source. Example: a
                 // 00:00:10.000 cut with a 1 s fade gives st=9.
                 double elsoido = parstimeT.TotalSeconds;
-                string EfSEC2 = this.EffTimeSet2.SelectedValue.ToString().Replace(".", ",");
-                double effsec2 = Double.Parse(EfSEC2);
+                string EfSEC2 = this.EffTimeSet2.SelectedValue.ToString();
+                double effsec2 = Double.Parse(EfSEC2, System.Globalization.CultureInfo.InvariantCulture);
                 double ki = elsoido - effsec2;
                 string kimenet = ki.ToString().Replace(",", ".");
                 EffTF2 = "st=" + kimenet + ":d=" + this.EffTimeSet2.SelectedValue.ToString() + "";
             }
-            if (this.EffectID == 3)
+            if ((bool)effToggleBt3.IsChecked)
             {
                 EffBW = "hue=s=0";
                 EVbw = System.Windows.Visibility.Visible;
             }
-            if (this.EffectID == 4)
+            if ((bool)effToggleBt4.IsChecked)
             {
                 EffSep = "-filter_complex colorchannelmixer=.393:.769:.189:0:.349:.686:.168:0:.272:.534:.131";
                 EVsep = System.Windows.Visibility.Visible;
@@ -755,9 +759,9 @@ namespace JalsaNia
         private void differenceTime()
         {
             // Both marks start at zero, so setting only the end gives a length equal to the end
-            // position.
+            // position. An end before the start shows a minus sign.
             TimeSpan difference = endTime - startTime;
-            CutTimeLB.Content = difference.ToString(@"hh\:mm\:ss\.fff");
+            CutTimeLB.Content = (difference < TimeSpan.Zero ? "-" : "") + difference.ToString(@"hh\:mm\:ss\.fff");
         }
 
         private void StepFFButton_Click(object sender, RoutedEventArgs e)
@@ -964,7 +968,7 @@ namespace JalsaNia
                 if ((sender as System.Windows.Controls.Ribbon.RibbonToggleButton).Tag != null)
                 {
                     // EffectID follows the most recently checked toggle's Tag. Unchecking does not
-                    // change it, so a fade checked after a colour effect replaces 3 or 4 here.
+                    // change it; the colour effects are read from their toggles instead.
                     EffectID = int.Parse((sender as System.Windows.Controls.Ribbon.RibbonToggleButton).Tag.ToString());
                 }
                 if ((bool)effToggleBt1.IsChecked)
@@ -1009,11 +1013,11 @@ namespace JalsaNia
                     this.EffTimeSet2.IsEnabled = false;
                     this.EffectFadeOut = false;
                 }
-                if (!(bool)effToggleBt4.IsChecked)
+                if (!(bool)effToggleBt3.IsChecked)
                 {
                     this.BWIcon.Visibility = Visibility.Hidden;
                 }
-                if (!(bool)effToggleBt3.IsChecked)
+                if (!(bool)effToggleBt4.IsChecked)
                 {
                     this.SepiaIcon.Visibility = Visibility.Hidden;
                 }

@@ -168,7 +168,8 @@ namespace JalsaNia
                 VideoSlider.Maximum = ContainerMaxWidth.TotalMilliseconds;
 
                 // isDragging keeps the timer from pulling the thumb back while the user drags it.
-                // Once the position passes the cut end, playback stops.
+                // Once the position passes the cut end, playback stops as with the Stop button, so
+                // the next Play starts again at the cut start.
                 if (videoPlayer.Position.TotalSeconds < ContainerMaxWidth.TotalSeconds & !isDragging)
                 {
                     VideoSlider.Value = videoPlayer.Position.TotalMilliseconds;
@@ -176,7 +177,7 @@ namespace JalsaNia
 
                 else if (videoPlayer.Position.TotalSeconds > ContainerMaxWidth.TotalSeconds)
                 {
-                    videoPlayer.Stop();
+                    StopButton_Click(StopButton, null);
                 }
 
 

@@ -20,26 +20,27 @@ namespace JalsaNia
                     case 4: 
                         if (Environment.OSVersion.Version.Major >= 6) //Vista veztõl
                         {
+                            // Each power step waits for the one before it to end.
                             System.Diagnostics.Process processHiber = System.Diagnostics.Process.Start(@"powercfg", @"-hibernate on");
-                            System.Threading.Thread.Sleep(50);
+                            processHiber.WaitForExit();
                             System.Diagnostics.Process processHiber1 = System.Diagnostics.Process.Start(dir + @"\shutdown", "/h");
-                        } else //XP alatt standby
+                        } else //XP alatt hibernálás
                         {
-                            System.Diagnostics.Process process4 = System.Diagnostics.Process.Start("rundll32.exe", "powrprof.dll,SetSuspendState Sleep"); break;
+                            System.Diagnostics.Process process4 = System.Diagnostics.Process.Start("rundll32.exe", "powrprof.dll,SetSuspendState Hibernate"); break;
                         }
                         break;
                     case 5:
                         if (Environment.OSVersion.Version.Major >= 6) //Vista veztõl
                         {
                             System.Diagnostics.Process processHiber = System.Diagnostics.Process.Start(@"powercfg", @"-hibernate off");
-                            System.Threading.Thread.Sleep(50);
+                            processHiber.WaitForExit();
                             System.Diagnostics.Process processSleep = System.Diagnostics.Process.Start("rundll32.exe", "powrprof.dll,SetSuspendState 0,1,0"); //0 ablak, 1 Suspend (kikapcsolt állapot), 0 erõltetett lezárás
-                            System.Threading.Thread.Sleep(150);
+                            processSleep.WaitForExit();
                             System.Diagnostics.Process processHiber1 = System.Diagnostics.Process.Start(@"powercfg", @"-hibernate on");
                         }
                         else //XP alatt standby
                         {
-                            System.Diagnostics.Process process5 = System.Diagnostics.Process.Start("rundll32.exe", "powrprof.dll,SetSuspendState Hibernate"); break;
+                            System.Diagnostics.Process process5 = System.Diagnostics.Process.Start("rundll32.exe", "powrprof.dll,SetSuspendState Sleep"); break;
                         }
                         break;
                     }

@@ -57,6 +57,9 @@ namespace JalsaNia.Control
             CustomButton2.Visibility = Visibility.Hidden;
             percentLabel.Visibility = Visibility.Hidden;
             percentLabel.Height = 0;
+            // Before the first layout ActualHeight is 0, so the heights set above are no size at
+            // all: the window sizes itself to what stays shown.
+            SizeToContent = SizeToContent.Height;
        }
 
         /// <summary>
@@ -324,8 +327,10 @@ namespace JalsaNia.Control
                     ProgressBar.Height = 0;
                     percentLabel.Height = 0;
                 }
-                
-                this.Height = this.ActualHeight - ContentExpandedInfo.ActualHeight;
+                else
+                {
+                    this.Height = this.ActualHeight - ContentExpandedInfo.ActualHeight;
+                }
                 myTextBlock.Text = ShowDetails;
                 
             }
