@@ -118,19 +118,14 @@ namespace JalsaNia
                 {
                     lines = File.ReadLines(RootPath + "\\Configs\\FileHistory.txt").ToList();
 
+                    // The oldest entries are dropped first, so at most 16 stay, and then every
+                    // one of them is compared.
+                    while (lines.Count >= 17)
+                    {
+                        lines.RemoveAt(0);
+                    }
                     for (int i = 0; i < lines.Count; i++)
                     {
-                        // The trim runs inside the scan, so each pass with 17 or more lines drops
-                        // the oldest entry and shifts the rest down; the loop bound is re-read
-                        // every pass, so the list can shrink below 17 before it ends. Example: 20
-                        // lines trim to 16 before the first comparison past index 0 is made.
-                        if (lines.Count >= 17)
-                        {
-                            lines.RemoveAt(0);
-                        }
-                        // Because lines shift after a RemoveAt, an entry that slid into the index
-                        // just checked is never compared, so a duplicate can be missed in a long
-                        // file.
                         if (text == lines[i])
                         {
                             textsearch = true;
@@ -192,11 +187,8 @@ namespace JalsaNia
         {
             if (File.Exists(RootPath + "\\Configs\\FileHistory.txt"))
             {
-                // StreamWriter opened on a path truncates the file, so the whole history is
-                // replaced by this single line rather than one entry being dropped.
-                StreamWriter sr = new StreamWriter(RootPath + "\\Configs\\FileHistory.txt");
-                sr.WriteLine(text);
-                sr.Close();
+                // Only this entry leaves the history; the others stay in their order.
+                File.WriteAllLines(RootPath + "\\Configs\\FileHistory.txt", File.ReadAllLines(RootPath + "\\Configs\\FileHistory.txt").Where(line => line != text).ToList());
             }
 
 

@@ -437,7 +437,7 @@ namespace JalsaNia {
             {
                 sendw = false;
             }
-            int endIndex = 0;
+            int endIndex = -1;
             ListViewItemsData ListviewItem;
             for (int i = 0; i < listView1.Items.Count; i++)
             {
@@ -453,9 +453,9 @@ namespace JalsaNia {
                     }
                 }
             }
-            // If no item carries the finished ID, endIndex stays 0 and the first item is used.
-            ListViewItemsData ListviewObjectsss = (ListViewItemsData)listView1.Items[endIndex];
-            if (Youtube.DownloadEnd[ListviewObjectsss.ID])
+            // If no item carries the finished ID, endIndex stays -1 and no item is marked.
+            ListViewItemsData ListviewObjectsss = endIndex >= 0 ? (ListViewItemsData)listView1.Items[endIndex] : null;
+            if (ListviewObjectsss != null && Youtube.DownloadEnd[ListviewObjectsss.ID])
             {
                 ListviewObjectsss.ProgressbarIndeterminate = false;
                 ListviewObjectsss.ListCheck = "false";
@@ -470,7 +470,7 @@ namespace JalsaNia {
                 for (int i = 0; i < listView1.Items.Count; i++)
                 {
                     ListviewObject = (ListViewItemsData)listView1.Items[i];
-                    if (ListviewObject.ListCheck == "true")
+                    if (ListviewObject.ListCheck == "True")
                     {
                         ListviewObject.StatusIcon = "pack://application:,,,/ViennaResources;Component/Images/status_done.png";
                     }

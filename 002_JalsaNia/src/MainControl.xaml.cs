@@ -578,6 +578,8 @@ new System.Windows.Point(0, 1));
 shinfo.hIcon,
 System.Windows.Int32Rect.Empty,
 System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                            // The picture is a copy, so the shell's icon handle is freed.
+                            DestroyIcon(shinfo.hIcon);
                             recentMenuItem.SmallImageSource = fileIcon;
                             recentMenuItem.Click += recentItem_Click;
                         }
@@ -636,10 +638,10 @@ System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
             if (File.Exists(RootPath + "\\Configs\\FileHistory.txt"))
             {
                 string[] lines = File.ReadAllLines(RootPath + "\\Configs\\FileHistory.txt");
-                // Every history line that contains the ToolTip path as a substring is dropped, so
-                // repeated entries of one path go together. The menu is then rebuilt from the
-                // file, which also renumbers the remove buttons' Tag indexes.
-                var newLines = lines.Where(line => !line.Contains((sender as RibbonButton).ToolTip.ToString()));
+                // Every history line that is the ToolTip path is dropped, so repeated entries of
+                // one path go together. The menu is then rebuilt from the file, which also
+                // renumbers the remove buttons' Tag indexes.
+                var newLines = lines.Where(line => line != (sender as RibbonButton).ToolTip.ToString());
                 File.WriteAllLines(RootPath + "\\Configs\\FileHistory.txt", newLines);
                 recentFileItems.Items.Clear();
                 RecentFilesAdding();

@@ -51,8 +51,8 @@ namespace JalsaNia
 
         protected override void OnStateChanged(System.EventArgs e)
         {
-            // The base handler runs only when the setting is "true", so StateChanged listeners see
-            // no event otherwise.
+            // With the setting "true" a minimized window goes to the tray. StateChanged listeners
+            // get the event either way.
             if (ini.IniReadValue("Settings", "SMTaskbar") == "true")
             {
                 if (WindowState == WindowState.Minimized)
@@ -60,10 +60,9 @@ namespace JalsaNia
                     ni.Visible = true;
                     Hide();
                 }
-
-                base.OnStateChanged(e);
             }
-            
+            base.OnStateChanged(e);
+
         }
 
         private void NormalWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)

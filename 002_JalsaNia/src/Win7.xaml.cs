@@ -73,8 +73,8 @@ namespace JalsaNia
         }
 
         /// <summary>
-        /// base.OnStateChanged runs only when the SMTaskbar setting is "true". Hiding to the tray
-        /// also happens only when that setting is on.
+        /// Hiding to the tray happens only when the SMTaskbar setting is "true"; StateChanged
+        /// listeners get the event either way.
         /// </summary>
         protected override void OnStateChanged(EventArgs e)
         {
@@ -85,8 +85,8 @@ namespace JalsaNia
                     ni.Visible = true;
                     this.Hide();
                 }
-                base.OnStateChanged(e);
             }
+            base.OnStateChanged(e);
         }
 
         /// <summary>

@@ -328,18 +328,19 @@ namespace JalsaNia.Forms
                 this.AreaHeight = height;
                 // Start a new drag from this point.
                 this._lastPoint = point;
+                // Listeners get the area as it is shown, so a rejected step tells them nothing.
+                XYPositionEvent(x, y);
+                // The height goes first and the width second, which is the same order as in
+                // mainw_Loaded.
+                HWPositionEvent(height, width);
             }
-            // Listeners get the x, y, height and width computed for this move, even when the check
-            // above rejected them.
-            XYPositionEvent(x, y);
-            // The height goes first and the width second, which is the same order as in
-            // mainw_Loaded.
-            HWPositionEvent(height, width);
         }
 
         private void canvas1_MouseUp(object sender, MouseButtonEventArgs e)
         {
             this._dragInProgress = false;
+            // The capture taken at mouse down ends with the drag.
+            Mouse.Capture(null);
         }
         private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
         {

@@ -48,9 +48,11 @@ namespace JalsaNia.Forms
             if (fi.Length > 0)
             {
                 TextRange tr1 = new TextRange(VersionDetails.Document.ContentStart, VersionDetails.Document.ContentEnd);
-                FileStream fs = new FileStream(text, FileMode.OpenOrCreate);
-                tr1.Load(fs, DataFormats.Rtf);
-                fs.Close();
+                // The file is closed even when it is no valid RTF.
+                using (FileStream fs = new FileStream(text, FileMode.OpenOrCreate))
+                {
+                    tr1.Load(fs, DataFormats.Rtf);
+                }
             }
         }
 
