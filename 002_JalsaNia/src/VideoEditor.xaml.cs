@@ -686,9 +686,8 @@ namespace JalsaNia
             string EffTF2 = "";
             bool azonosAudio = false;
 
-            // The clip length comes from the label text, and differenceTime fills that label. If
-            // end is before start, the TimeSpan is negative and this custom format has no sign, so
-            // the label holds only its magnitude.
+            // The clip length comes from the label text, and differenceTime fills that label. The
+            // check at the top keeps it positive here.
             TimeSpan parstimeT = System.TimeSpan.ParseExact(CutTimeLB.Content.ToString(), @"hh\:mm\:ss\.fff", null);
 
             if (this.EffectFadeIn)
