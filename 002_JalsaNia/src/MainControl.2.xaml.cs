@@ -188,7 +188,7 @@ namespace JalsaNia
             if (File.Exists(RootPath + "\\Configs\\FileHistory.txt"))
             {
                 // Only this entry leaves the history; the others stay in their order.
-                File.WriteAllLines(RootPath + "\\Configs\\FileHistory.txt", File.ReadAllLines(RootPath + "\\Configs\\FileHistory.txt").Where(line => line != text).ToList());
+                File.WriteAllLines(RootPath + "\\Configs\\FileHistory.txt", File.ReadAllLines(RootPath + "\\Configs\\FileHistory.txt").Where(line => line != text));
             }
 
 

@@ -637,12 +637,10 @@ System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
         {
             if (File.Exists(RootPath + "\\Configs\\FileHistory.txt"))
             {
-                string[] lines = File.ReadAllLines(RootPath + "\\Configs\\FileHistory.txt");
                 // Every history line that is the ToolTip path is dropped, so repeated entries of
                 // one path go together. The menu is then rebuilt from the file, which also
                 // renumbers the remove buttons' Tag indexes.
-                var newLines = lines.Where(line => line != (sender as RibbonButton).ToolTip.ToString());
-                File.WriteAllLines(RootPath + "\\Configs\\FileHistory.txt", newLines);
+                RecentItemRemove((sender as RibbonButton).ToolTip.ToString());
                 recentFileItems.Items.Clear();
                 RecentFilesAdding();
             }

@@ -315,13 +315,15 @@ namespace JalsaNia
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 // A failed, cut off or empty download leaves no file behind.
-                if (e.Error != null || e.Cancelled)
+                string youtubedl = RootPath + "\\Codecs\\Youtube\\youtube-dl.exe";
+                bool failed = e.Error != null || e.Cancelled;
+                if (failed)
                 {
                     MessageBox.Show("Nem tölthető le az alábbi fájl: " + "Codecs\\Youtube\\youtube-dl.exe", "Letöltési Hiba");
                 }
-                if (File.Exists(RootPath + "\\Codecs\\Youtube\\youtube-dl.exe") && (e.Error != null || e.Cancelled || new System.IO.FileInfo(RootPath + "\\Codecs\\Youtube\\youtube-dl.exe").Length == 0))
+                if (File.Exists(youtubedl) && (failed || new System.IO.FileInfo(youtubedl).Length == 0))
                 {
-                    System.IO.File.Delete(RootPath + "\\Codecs\\Youtube\\youtube-dl.exe");
+                    System.IO.File.Delete(youtubedl);
                 }
                 Close();
             }));

@@ -599,9 +599,9 @@ namespace ViennaEncoderYoutube
                     }
                 }
                 // Duration is added before the thumbnail, so consumers of Infodata get the order
-                // URL, name, duration, thumbnail; without thumbnails, URL, name, duration. The
-                // thumbnail is added whenever there are 3 or more items, even when ThumbnailUrl
-                // was left over from an earlier query.
+                // URL, name, duration, thumbnail; without thumbnails, URL, name, duration. With
+                // thumbnails asked for, the thumbnail is added whenever there are 3 or more items,
+                // even when ThumbnailUrl was left over from an earlier query.
                 Infodata[ID].Add(VideoName);
                 if (InfoOut[ID].Count >= 4 || (IsThumbnail == false && InfoOut[ID].Count >= 3))
                 {
