@@ -31,6 +31,9 @@ namespace ViennaTests
             File.WriteAllText(Path.Combine(root, "page.html"), "<html><head><title>Test Clip</title><script type=\"application/ld+json\">" +
                 "{\"@context\":\"https://schema.org\",\"@type\":\"VideoObject\",\"name\":\"Test Clip\",\"duration\":\"PT3S\",\"uploadDate\":\"2026-01-01\"," +
                 "\"thumbnailUrl\":\"" + Url + "thumb.png\",\"contentUrl\":\"" + Url + "clip.mp4\"}</script></head><body></body></html>");
+            File.WriteAllText(Path.Combine(root, "empty.html"), "<html><head><title>Nothing</title></head><body></body></html>");
+            File.WriteAllText(Path.Combine(root, "og.html"), "<html><head><title>OG Clip</title><meta property=\"og:image\" content=\"" + Url + "thumb.png\">" +
+                "<meta property=\"og:video\" content=\"" + Url + "clip.mp4\"></head><body></body></html>");
 
             server = Process.Start(new ProcessStartInfo("python3", "-m http.server --bind 127.0.0.1 " + port) { WorkingDirectory = root, UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
             Media.Until(() => { try { new TcpClient("127.0.0.1", port).Close(); return true; } catch (SocketException) { return false; } });
@@ -78,6 +81,10 @@ namespace ViennaTests
 
             Assert.Equal(new[] { page, "Test Clip", "3", site.Url + "thumb.png" }, Youtube.Infodata[Info(page)]);
             Assert.Equal(new[] { site.Url + "missing.mp4" }, Youtube.Infodata[Info(site.Url + "missing.mp4")]);
+            // A warning and then an error (a page without a video) ends as an error.
+            Assert.Equal(new[] { site.Url + "empty.html" }, Youtube.Infodata[Info(site.Url + "empty.html")]);
+            // A warning, the name and the thumbnail, but no duration: no duration is left over from the query before.
+            Assert.Equal(new[] { site.Url + "og.html", "OG Clip", "", site.Url + "thumb.png" }, Youtube.Infodata[Info(site.Url + "og.html")]);
 
             Youtube.IsThumbnail = false;
             Assert.Equal(new[] { page, "Test Clip", "3" }, Youtube.Infodata[Info(page)]);

@@ -528,15 +528,18 @@ namespace ViennaEncoderYoutube
         /// <summary>
         /// This builds Infodata[ID] from the collected output: URL, name, then duration and
         /// thumbnail when enough lines arrived. A leading WARNING line shifts every field down by
-        /// one index. Output without a line after the URL is taken as an error. It throws if ID
-        /// was never added to InfoOut; youTubeInfo_Exited swallows that, and then YouTubeInfoEnd
-        /// is not raised.
+        /// one index. Output without a line after the URL, or with an error after a warning, is
+        /// taken as an error. It throws if ID was never added to InfoOut; youTubeInfo_Exited
+        /// swallows that, and then YouTubeInfoEnd is not raised.
         /// </summary>
         private void Information(int ID)
         {
             string line = "";
             List<String> Data = new List<String>();
             Error = false;
+            // Fields that this query's output does not give are empty, not an earlier query's.
+            ThumbnailUrl = "";
+            VideoDuration = "";
             if (InfoOut.Count > 0)
             {
                 line = InfoOut[ID][0];
@@ -545,13 +548,16 @@ namespace ViennaEncoderYoutube
                 Infodata[ID] = Data;
                 // Collected lines are never null or empty, because videoInfo_DataReceived filters
                 // them.
-                if (InfoOut[ID].Count > 2 && InfoOut[ID][1].Contains("WARNING:"))
+                if (InfoOut[ID].Count > 2 && InfoOut[ID][1].Contains("WARNING:") && !InfoOut[ID][2].Contains("ERROR:"))
                 {
                     VideoName = InfoOut[ID][2];
                     if (IsThumbnail == true)
                     {
                         VideoName = InfoOut[ID][2];
-                        ThumbnailUrl = InfoOut[ID][3];
+                        if (InfoOut[ID].Count > 3)
+                        {
+                            ThumbnailUrl = InfoOut[ID][3];
+                        }
                         if (InfoOut[ID].Count > 4)
                         {
                             VideoDuration = InfoOut[ID][4];
@@ -564,7 +570,8 @@ namespace ViennaEncoderYoutube
                 }
                 else
                 {
-                    // No line, or a warning alone, after the URL is an error too.
+                    // No line, a warning alone, or a warning and then an error, after the URL is an
+                    // error too.
                     if (InfoOut[ID].Count < 2 || InfoOut[ID][1].Contains("ERROR:") || InfoOut[ID][1].Contains("WARNING:"))
                     {
                         Error = true;
@@ -601,7 +608,7 @@ namespace ViennaEncoderYoutube
                 // Duration is added before the thumbnail, so consumers of Infodata get the order
                 // URL, name, duration, thumbnail; without thumbnails, URL, name, duration. With
                 // thumbnails asked for, the thumbnail is added whenever there are 3 or more items,
-                // even when ThumbnailUrl was left over from an earlier query.
+                // empty when this query's output gave none.
                 Infodata[ID].Add(VideoName);
                 if (InfoOut[ID].Count >= 4 || (IsThumbnail == false && InfoOut[ID].Count >= 3))
                 {
