@@ -244,8 +244,8 @@ namespace ViennaEncoderYoutube
                 YoutubeVideoRes.EnableRaisingEvents = true;
                 YoutubeVideoRes.StartInfo.RedirectStandardOutput = true;
                 YoutubeVideoRes.StartInfo.RedirectStandardError = true;
-                YoutubeVideoRes.OutputDataReceived += new DataReceivedEventHandler(videoInfo2_DataReceived);
-                YoutubeVideoRes.ErrorDataReceived += new DataReceivedEventHandler(videoInfo2_DataReceived);
+                YoutubeVideoRes.OutputDataReceived += new DataReceivedEventHandler(videoResInfo_DataReceived);
+                YoutubeVideoRes.ErrorDataReceived += new DataReceivedEventHandler(videoResInfo_DataReceived);
                 YoutubeVideoRes.Exited += new EventHandler(youTubeResInfo_Exited);
                 YoutubeVideoRes.Start();
                 YoutubeVideoRes.BeginOutputReadLine();
@@ -411,12 +411,9 @@ namespace ViennaEncoderYoutube
             Process myProcess = (Process)sender;
             if (!String.IsNullOrEmpty(output))
             {
-                if (myProcess.Id == myProcess.Id)
-                {
-                    YoutubeDict[myProcess.Id] = output;
-                    YTInfo(myProcess.Id);
-                    YouTubeDataTransfer(myProcess.Id);
-                }
+                YoutubeDict[myProcess.Id] = output;
+                YTInfo(myProcess.Id);
+                YouTubeDataTransfer(myProcess.Id);
             }
         }
 
@@ -442,7 +439,6 @@ namespace ViennaEncoderYoutube
                     // same line can still overwrite the message.
                     if (test.IndexOf("Warning:", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        test = YoutubeDict[ID];
                         YoutubeConvertMSG[ID] = ErrorString;
                     }
                     YoutubeConvertInfo[ID] = test;
@@ -553,7 +549,6 @@ namespace ViennaEncoderYoutube
                     VideoName = InfoOut[ID][2];
                     if (IsThumbnail == true)
                     {
-                        VideoName = InfoOut[ID][2];
                         if (InfoOut[ID].Count > 3)
                         {
                             ThumbnailUrl = InfoOut[ID][3];
@@ -584,7 +579,6 @@ namespace ViennaEncoderYoutube
                     VideoName = InfoOut[ID][1];
                     if (IsThumbnail == true)
                     {
-                        VideoName = InfoOut[ID][1];
                         if (InfoOut[ID].Count >= 3)
                         {
                             // Only a line that looks like a link is taken as the thumbnail. If the
@@ -674,10 +668,7 @@ namespace ViennaEncoderYoutube
                 Process myProcess = (Process)sender;
                 if (!String.IsNullOrEmpty(output))
                 {
-                    if (myProcess.Id == myProcess.Id)
-                    {
-                        InfoOut[myProcess.Id].Add(output);
-                    }
+                    InfoOut[myProcess.Id].Add(output);
                 }
             }
             catch (Exception)
@@ -685,7 +676,7 @@ namespace ViennaEncoderYoutube
             }
         }
 
-        private void videoInfo2_DataReceived(object sender, DataReceivedEventArgs e)
+        private void videoResInfo_DataReceived(object sender, DataReceivedEventArgs e)
         {
             try
             {
