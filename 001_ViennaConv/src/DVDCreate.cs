@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Windows.Forms;
-using Microsoft.Win32;
 using System.Reflection;
 using System.Text.RegularExpressions;
 
@@ -101,10 +99,8 @@ namespace ViennaConv
             // The handlers run on thread-pool threads, so static fields written here are updated
             // off the UI thread. A null Data marks the end of a stream.
             String data = e.Data;
-            Process p = (Process)sender;
             if (!String.IsNullOrEmpty(data))
             {
-                int processId = p.Id;
                 VobEncodeMSG = data;
                 FFInfo();
             }
@@ -147,7 +143,7 @@ namespace ViennaConv
 
                         // Example: 12345 / 1024 = 12.056 MB. A line with "time=" but no "kB"
                         // figure counts as 0 kB.
-                        double trsize = (FSize == "" ? 0 : Double.Parse(FileSizeS[0].ToString())) / 1024;
+                        double trsize = (FSize == "" ? 0 : Double.Parse(FileSizeS[0])) / 1024;
                         DvdFileSize = String.Format("{0:0.000}", trsize) + " MB";
                     }
                 }
@@ -200,10 +196,8 @@ namespace ViennaConv
         public void dvdencode_DataReceived(object sender, DataReceivedEventArgs e)
         {
             String data = e.Data;
-            Process p = (Process)sender;
             if (!String.IsNullOrEmpty(data))
             {
-                int processId = p.Id;
                 string InfoData = data;
                 // Same parsing as FFInfo, applied to the authoring tool's output.
                 if (InfoData.Contains("time="))
@@ -220,7 +214,7 @@ namespace ViennaConv
                     String FSize = RxSzie.ToString();
                     string[] FileSizeS = System.Text.RegularExpressions.Regex.Split(FSize, @"[\s,kB]+");
 
-                    double trsize = (FSize == "" ? 0 : Double.Parse(FileSizeS[0].ToString())) / 1024;
+                    double trsize = (FSize == "" ? 0 : Double.Parse(FileSizeS[0])) / 1024;
                     DvdFileSize = String.Format("{0:0.000}", trsize) + " MB";
                 }
             }

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Data;
@@ -252,7 +251,6 @@ namespace ViennaConv
         public static RemainingTimer RT = new RemainingTimer();
         public static Dictionary<int, RemainingTimer> RT2 = new Dictionary<int, RemainingTimer>();
         public static Dictionary<int, Stopwatch> elapsedTime = new Dictionary<int, Stopwatch>();
-        private static double RemainValue = 0;
 
         /// <summary>
         /// Removes one job's progress entries. FFMpegDict, FFConverting, EncodeFinished and
@@ -867,8 +865,7 @@ namespace ViennaConv
             double setProgressMax = 0;
             string FFLenghToString = "";
             // Output filename
-            string FileOutfileName;
-            FileOutfileName = Path.GetFileName(Outputfile);
+            string FileOutfileName = Path.GetFileName(Outputfile);
             int result = 0;
             //Cut Trim
             int result2 = 0;
@@ -900,22 +897,18 @@ namespace ViennaConv
                         int seconds1 = ts.Hours * 3600 + ts.Minutes * 60 + ts.Seconds;
                         ts1 = TimeSpan.Parse(EndCut);
                         int seconds2 = ts1.Hours * 3600 + ts1.Minutes * 60 + ts1.Seconds;
-                        int seconds3 = seconds2 - seconds1;
-                        result = seconds3;
+                        result = seconds2 - seconds1;
                     }
 
                     if (EndCut == "")
                     {
-                        TimeSpan ts2 = new TimeSpan();
-                        ts2 = TimeSpan.Parse(EndCut);
+                        TimeSpan ts2 = TimeSpan.Parse(EndCut);
                         result3 = ts2.Hours * 3600 + ts2.Minutes * 60 + ts2.Seconds;
-                        int seconds3 = result3 - result2;
-                        result = seconds3;
+                        result = result3 - result2;
                     }
                     else if (StartCut == "")
                     {
-                        int seconds3 = result3;
-                        result = seconds3;
+                        result = result3;
                     }
                 }
 
@@ -1126,7 +1119,7 @@ namespace ViennaConv
                 ID = process.Id;
                 elapsedTime[ID] = Stopwatch.StartNew();
                 RT2[ID] = RT;
-                FFMpegCommands[ID] = (process.StartInfo.Arguments.ToString() + Environment.NewLine);
+                FFMpegCommands[ID] = process.StartInfo.Arguments + Environment.NewLine;
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
             }
@@ -1215,7 +1208,6 @@ namespace ViennaConv
             Process p = (Process)sender;
             if (!string.IsNullOrEmpty(s))
             {
-                int outputID = p.Id;
                 FFMpegDict[p.Id].Add(s);
                 FFInfo(p.Id);
             }
@@ -1275,7 +1267,6 @@ namespace ViennaConv
             }
             if (!string.IsNullOrEmpty(s))
             {
-                int outputID = p.Id;
                 FFMpegDict[p.Id].Add(s);
                 FFInfo(p.Id);
             }
@@ -1310,7 +1301,6 @@ namespace ViennaConv
                 EncodeFinished[p.Id] = true;
                 if (EmptyList == true && Directory.Exists(temp + "\\vienna-encoder"))
                 {
-                    string ffvalues = FFMpegDict[p.Id].Last();
                     // The output lines are read slowly (200 ms each), so the log waits for their end.
                     if (Logging)
                     {
@@ -1428,13 +1418,12 @@ namespace ViennaConv
                     // becomes "2048".
                     string[] split1 = Regex.Split(kbs, @"[\s,kB]+");
                     // A line without a size figure ("size=N/A", a first pass) counts as 0 kB.
-                    double kbstomb = (kbs == "" ? 0 : double.Parse(split1[0].ToString())) / 1024;
+                    double kbstomb = (kbs == "" ? 0 : double.Parse(split1[0])) / 1024;
                     FFFilesize[ID] = String.Format("{0:0.000}", kbstomb) + " MB";
 
                     //FFMpeg-nek van progressa
                     if (FFProgressKnow[ID] == true)
                     {
-                        double value = FFProgressMax[ID];
                         actualpos = actualpos.TrimStart(':', ' ');
 
                         // Idő split parser
@@ -1444,9 +1433,9 @@ namespace ViennaConv
                         int val2a = int.Parse(split1a[1]);
                         int val3a = int.Parse(split1a[2]);
                         // Whole seconds encoded so far, for example 00:00:10 gives 10.
-                        int device = val1a * 3600 + (60 * val2a) + val3a;
-                        FFProgress[ID] = device;
-                        double percent = ((double)FFProgress[ID] / (double)FFProgressMax[ID]) * 100;
+                        int seconds = val1a * 3600 + (60 * val2a) + val3a;
+                        FFProgress[ID] = seconds;
+                        double percent = (FFProgress[ID] / FFProgressMax[ID]) * 100;
 
                         // Projects the final size from the current size and the percentage: 2 MB
                         // at 25% gives 8 MB.
@@ -1454,11 +1443,10 @@ namespace ViennaConv
                         FFCalcSize[ID] = String.Format("{0:00.0}", calcsize) + " MB";
                         //Convert Calculating %
 
-                        int percents = (int)(((double)FFProgress[ID] / (double)FFProgressMax[ID])*100);
+                        int percents = (int)((FFProgress[ID] / FFProgressMax[ID])*100);
                         FFPercent[ID] = percents.ToString() + "%";
 
-                        RemainValue = device;
-                        RT2[ID].Mark(RemainValue);
+                        RT2[ID].Mark(seconds);
                         FFRemain[ID] = RT2[ID].ToString();
 
                         TimeSpan ts = elapsedTime[ID].Elapsed;
@@ -1670,7 +1658,6 @@ namespace ViennaConv
             Process p = (Process)sender;
             if (!string.IsNullOrEmpty(s))
             {
-                int outputID = p.Id;
                 FFMpegDict[p.Id].Add(s);
                 FFInfo(p.Id);
             }
@@ -1687,7 +1674,7 @@ namespace ViennaConv
             FFJoin[p.Id] = false;
             MediaJoinList.Clear();
 
-            System.IO.File.Delete(@temp + "vienna-encoder\\fileList.txt");
+            File.Delete(temp + "vienna-encoder\\fileList.txt");
         }
 
         //Video create a file
@@ -1753,7 +1740,6 @@ namespace ViennaConv
             Process p = (Process)sender;
             if (!string.IsNullOrEmpty(s))
             {
-                int outputID = p.Id;
                 RecDict[p.Id].Add(s);
                 RecInfo(p.Id);
             }
@@ -1785,7 +1771,7 @@ namespace ViennaConv
                         Match m3 = r3.Match(lastvale);
                         string kbs = m3.ToString();
                         string[] split1 = Regex.Split(kbs, @"[\s,kB]+");
-                        double kbstomb = double.Parse(split1[0].ToString()) / 1024;
+                        double kbstomb = double.Parse(split1[0]) / 1024;
                         AudioRecordFileSize = String.Format("{0:0.000}", kbstomb) + " MB";
                     }
                 }
@@ -1806,8 +1792,8 @@ namespace ViennaConv
 
                 if (checkTags.Contains("Warning:"))
                 {
-                    var vector = File.ReadAllLines(temp + "vienna-encoder\\voice-rec2.txt").Reverse().Take(2).ToList();
-                    checkTags = vector[1];
+                    var lastLines = File.ReadAllLines(temp + "vienna-encoder\\voice-rec2.txt").Reverse().Take(2).ToList();
+                    checkTags = lastLines[1];
                 }
                 if (checkTags.Contains("time="))
                 {
@@ -1822,7 +1808,7 @@ namespace ViennaConv
                     Match m3 = r3.Match(checkTags);
                     string kbs = m3.ToString();
                     string[] split1 = Regex.Split(kbs, @"[\s,kB]+");
-                    double kbstomb = double.Parse(split1[0].ToString()) / 1024;
+                    double kbstomb = double.Parse(split1[0]) / 1024;
                     AudioRecordFileSize = String.Format("{0:0.000}", kbstomb) + " MB";
                 }
             }
