@@ -186,7 +186,6 @@ namespace JalsaNia
                 }
                 catch (Exception error)
                 {
-                    string myDocumentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                     if (Directory.Exists(ErrorLOGpath))
                     {
                         // The file name carries the time to the minute, so errors within the same
@@ -194,10 +193,10 @@ namespace JalsaNia
                         string fileName2 = ErrorLOGpath + "\\Error_Vienna_Encoder_" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm") + ".txt";
                         File.AppendAllText(fileName2, "Message :" + error.Message + Environment.NewLine + "StackTrace :" + error.StackTrace +
                            Environment.NewLine + "Date :" + DateTime.Now.ToString());
-                        string sDocPath1 =
+                        string separator =
                         Environment.NewLine +
                         "-----------------------------------------------------------------------------" + Environment.NewLine;
-                        File.AppendAllText(fileName2, sDocPath1);
+                        File.AppendAllText(fileName2, separator);
                     }
                 }
                 // Runs even after a caught error, so the codec labels always reflect the current
@@ -323,16 +322,15 @@ namespace JalsaNia
                 }
                 catch (Exception error)
                 {
-                    string myDocumentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                     if (Directory.Exists(ErrorLOGpath))
                     {
                         string fileName2 = ErrorLOGpath + "\\Error_Vienna_Encoder_" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm") + ".txt";
                         File.AppendAllText(fileName2, "Message :" + error.Message + Environment.NewLine + "StackTrace :" + error.StackTrace +
                            Environment.NewLine + "Date :" + DateTime.Now.ToString());
-                        string sDocPath1 =
+                        string separator =
                         Environment.NewLine +
                         "-----------------------------------------------------------------------------" + Environment.NewLine;
-                        File.AppendAllText(fileName2, sDocPath1);
+                        File.AppendAllText(fileName2, separator);
                     }
                 }
                 CodecsLabels();
@@ -442,16 +440,15 @@ namespace JalsaNia
             }
             catch (Exception error)
             {
-                string myDocumentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 if (Directory.Exists(ErrorLOGpath))
                 {
                     string fileName2 = ErrorLOGpath + "\\Error_Vienna_Encoder_" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm") + ".txt";
                     File.AppendAllText(fileName2, "Message :" + error.Message + Environment.NewLine + "StackTrace :" + error.StackTrace +
                        Environment.NewLine + "Date :" + DateTime.Now.ToString());
-                    string sDocPath1 =
+                    string separator =
                     Environment.NewLine +
                     "-----------------------------------------------------------------------------" + Environment.NewLine;
-                    File.AppendAllText(fileName2, sDocPath1);
+                    File.AppendAllText(fileName2, separator);
                 }
             }
 

@@ -350,24 +350,24 @@ namespace JalsaNia
                 string AudioBitrate = MI.Get(StreamKind.Audio, 0, MedInfoABitr);
                 string AudioChannel = MI.Get(StreamKind.Audio, 0, MedInfoACh);
                 var ModificDate = new FileInfo(Path.GetFullPath(OriginalFileName)).LastWriteTime.ToString();
-                string VisibleOrNot1 = "Visible";
-                string VisibleOrNot2 = "Visible";
+                string VideoIconVisibility = "Visible";
+                string AudioIconVisibility = "Visible";
                 // The video icon is hidden only when both the video codec and the video bitrate
                 // are empty. The audio icon at the next check follows the same rule.
                 if (MI.Get(StreamKind.Video, 0, MedInfoVBitr) == "" && MI.Get(StreamKind.Video, 0, MedInfoVCod) == "")
                 {
-                    VisibleOrNot1 = "Hidden";
+                    VideoIconVisibility = "Hidden";
                 }
                 if (MI.Get(StreamKind.Audio, 0, MedInfoABitr) == "" && MI.Get(StreamKind.Audio, 0, MedInfoACod) == "")
                 {
-                    VisibleOrNot2 = "Hidden";
+                    AudioIconVisibility = "Hidden";
                 }
                 //Check Video File's Scan Type (progressive or Interlaced)
 
                 string isVideoScanned = "";
                 string InterlaceType = "";
                 //Check If Media is Audio Only
-                if (VisibleOrNot1 == "Hidden" && VisibleOrNot2 == "Visible")
+                if (VideoIconVisibility == "Hidden" && AudioIconVisibility == "Visible")
                 {
                     VideoThumb.Audio = true;
                     LastVideoContainer = SettingsPreload.ContainerName;
@@ -476,22 +476,22 @@ namespace JalsaNia
                     {
                         TotalBitrate = "65";
                     }
-                    var numApp2 = 0.0;
+                    var BitrateSum = 0.0;
                     // The estimate uses the length of this cut, not the whole file. TimeSpan.Parse
                     // throws if CutSum[j] is not a valid time.
                     TimeSpan MediaTime = TimeSpan.Parse(CutSum[j]);
                     // Audio-only items count only the audio bitrate. Others add the selected video
                     // bitrate, trimmed of its k, to it.
-                    if (VisibleOrNot1 == "Hidden" && VisibleOrNot2 == "Visible")
+                    if (VideoIconVisibility == "Hidden" && AudioIconVisibility == "Visible")
                     {
-                        numApp2 = double.Parse(TotalBitrate);
-                        EstimatedFileSize = CalculateSize(MediaTime.TotalSeconds,numApp2, true) + "MB";
+                        BitrateSum = double.Parse(TotalBitrate);
+                        EstimatedFileSize = CalculateSize(MediaTime.TotalSeconds,BitrateSum, true) + "MB";
                     }
                     else
                     {
-                        numApp2 = double.Parse(TotalBitrate);
-                        numApp2 += double.Parse(VBitrateSel.SelectedValue.ToString().TrimEnd('k'));
-                        EstimatedFileSize = CalculateSize(MediaTime.TotalSeconds, numApp2, false) + "MB";
+                        BitrateSum = double.Parse(TotalBitrate);
+                        BitrateSum += double.Parse(VBitrateSel.SelectedValue.ToString().TrimEnd('k'));
+                        EstimatedFileSize = CalculateSize(MediaTime.TotalSeconds, BitrateSum, false) + "MB";
 
                     }
                     
@@ -564,8 +564,8 @@ namespace JalsaNia
                     ListEndCutLbl = EndPoz[j],
                     listEndIcovis = "Visible",
                     ListCheck = "True",
-                    listVidIcovis = VisibleOrNot1,
-                    listAudIcovis = VisibleOrNot2,
+                    listVidIcovis = VideoIconVisibility,
+                    listAudIcovis = AudioIconVisibility,
                     ItemModify = ModificDate,
                     ListOutFileSizeLbl = EstimatedFileSize,
                     ListOutTimeLbl = CutSum[j],
@@ -719,22 +719,22 @@ namespace JalsaNia
                 string AudioBitrate = MI.Get(StreamKind.Audio, 0, MedInfoABitr);
                 string AudioChannel = MI.Get(StreamKind.Audio, 0, MedInfoACh);
                 var ModificDate = new FileInfo(Path.GetFullPath(VideoFile)).LastWriteTime.ToString();
-                string VisibleOrNot1 = "Visible";
-                string VisibleOrNot2 = "Visible";
+                string VideoIconVisibility = "Visible";
+                string AudioIconVisibility = "Visible";
                 if (MI.Get(StreamKind.Video, 0, MedInfoVBitr) == "" && MI.Get(StreamKind.Video, 0, MedInfoVCod) == "")
                 {
-                    VisibleOrNot1 = "Hidden";
+                    VideoIconVisibility = "Hidden";
                 }
                 if (MI.Get(StreamKind.Audio, 0, MedInfoABitr) == "" && MI.Get(StreamKind.Audio, 0, MedInfoACod) == "")
                 {
-                    VisibleOrNot2 = "Hidden";
+                    AudioIconVisibility = "Hidden";
                 }
                 //Check Video File's Scan Type (progressive or Interlaced)
 
                 string isVideoScanned = "";
                 string InterlaceType = "";
                 //Check If Media is Audio Only
-                if (VisibleOrNot1 == "Hidden" && VisibleOrNot2 == "Visible")
+                if (VideoIconVisibility == "Hidden" && AudioIconVisibility == "Visible")
                 {
                     VideoThumb.Audio = true;
                     LastVideoContainer = SettingsPreload.ContainerName;
@@ -829,20 +829,20 @@ namespace JalsaNia
                     {
                         TotalBitrate = "65";
                     }
-                    var numApp2 = 0.0;
+                    var BitrateSum = 0.0;
                     // The estimate uses the whole duration. It may come from ffprobe, and
                     // TimeSpan.Parse throws if that text is not a valid time.
                     TimeSpan MediaTime = TimeSpan.Parse(MediaDuration);
-                    if (VisibleOrNot1 == "Hidden" && VisibleOrNot2 == "Visible")
+                    if (VideoIconVisibility == "Hidden" && AudioIconVisibility == "Visible")
                     {
-                        numApp2 = double.Parse(TotalBitrate);
-                        EstimatedFileSize = CalculateSize(MediaTime.TotalSeconds, numApp2, true) + "MB";
+                        BitrateSum = double.Parse(TotalBitrate);
+                        EstimatedFileSize = CalculateSize(MediaTime.TotalSeconds, BitrateSum, true) + "MB";
                     }
                     else
                     {
-                        numApp2 = double.Parse(TotalBitrate);
-                        numApp2 += double.Parse(VBitrateSel.SelectedValue.ToString().TrimEnd('k'));
-                        EstimatedFileSize = CalculateSize(MediaTime.TotalSeconds, numApp2, false) + "MB";
+                        BitrateSum = double.Parse(TotalBitrate);
+                        BitrateSum += double.Parse(VBitrateSel.SelectedValue.ToString().TrimEnd('k'));
+                        EstimatedFileSize = CalculateSize(MediaTime.TotalSeconds, BitrateSum, false) + "MB";
                     }
                    
                 }
@@ -895,8 +895,8 @@ namespace JalsaNia
                     ListEndCutLbl = "",
                     listEndIcovis = "Hidden",
                     ListCheck = "True",
-                    listVidIcovis = VisibleOrNot1,
-                    listAudIcovis = VisibleOrNot2,
+                    listVidIcovis = VideoIconVisibility,
+                    listAudIcovis = AudioIconVisibility,
                     ItemModify = ModificDate,
                     ListOutFileSizeLbl = EstimatedFileSize,
                     ListOutTimeLbl = MediaDuration,

@@ -302,7 +302,7 @@ namespace JalsaNia {
                             // Thumbnail Initiate
                             string statimg = "pack://application:,,,/ViennaResources;Component/Images/URLThumb.png";
                             // Videoname Initiate
-                            string num = URL;
+                            string name = URL;
                             // Duration Initiate
                             string duration = "0:00:00";
                             // Initcialize Thumbnail
@@ -310,10 +310,10 @@ namespace JalsaNia {
                             {
                                 statimg = videoThumb;
                             }
-                            num = videoName;
+                            name = videoName;
                             duration = videoDuration;
                             ListviewObject.FullDurationTime = duration;
-                            ListviewObject.ItemsName = num;
+                            ListviewObject.ItemsName = name;
                             ListviewObject.ListImage_Thumbnail = statimg;
                             ListviewObject.ListTimeLbl = duration;
                             ListviewObject.loadingCircle = null;
@@ -388,14 +388,14 @@ namespace JalsaNia {
         {
             double processValue = 0;
             // The download ID arrives as the sender, and its ToString() must parse as an int.
-            int str = int.Parse(sender.ToString());
+            int downloadID = int.Parse(sender.ToString());
             for (int i = 0; i < listView1.Items.Count; i++)
             {
                 ListviewObject = (ListViewItemsData)listView1.Items[i];
                 // This sums the Percent text of every item, e.g. "45%" adds 45. The item matched
                 // below adds its old value, not the one written in this pass.
                 processValue = processValue + double.Parse(ListviewObject.Percent.TrimEnd('%'));
-                if (str == ListviewObject.ID)
+                if (downloadID == ListviewObject.ID)
                 {
                     ListviewObject.ListFileSizeLbl = Youtube.YoutubeConvertMSG[ListviewObject.ID];
                     int toconvert = Convert.ToInt32(Youtube.YTProgress[ListviewObject.ID]);
@@ -454,15 +454,15 @@ namespace JalsaNia {
                 }
             }
             // If no item carries the finished ID, endIndex stays -1 and no item is marked.
-            ListViewItemsData ListviewObjectsss = endIndex >= 0 ? (ListViewItemsData)listView1.Items[endIndex] : null;
-            if (ListviewObjectsss != null && Youtube.DownloadEnd[ListviewObjectsss.ID])
+            ListViewItemsData endItem = endIndex >= 0 ? (ListViewItemsData)listView1.Items[endIndex] : null;
+            if (endItem != null && Youtube.DownloadEnd[endItem.ID])
             {
-                ListviewObjectsss.ProgressbarIndeterminate = false;
-                ListviewObjectsss.ListCheck = "false";
-                ListviewObjectsss.StatusIcon = "pack://application:,,,/ViennaResources;Component/Images/status_done.png";
-                ListviewObjectsss.ListFileSizeLbl = Youtube.YoutubeConvertMSG[ListviewObjectsss.ID];
-                ListviewObjectsss.ProgressbarValue = "100";
-                ListviewObjectsss.Percent = "100%";
+                endItem.ProgressbarIndeterminate = false;
+                endItem.ListCheck = "false";
+                endItem.StatusIcon = "pack://application:,,,/ViennaResources;Component/Images/status_done.png";
+                endItem.ListFileSizeLbl = Youtube.YoutubeConvertMSG[endItem.ID];
+                endItem.ProgressbarValue = "100";
+                endItem.Percent = "100%";
             }
             if (sendw)
             {

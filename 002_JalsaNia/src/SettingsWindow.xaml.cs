@@ -1416,9 +1416,9 @@ namespace JalsaNia
         {
             if (new System.IO.FileInfo(text).Length > 0)
             {
-                TextRange textRange10 = new TextRange(HistoryRtb.Document.ContentStart, HistoryRtb.Document.ContentEnd);
+                TextRange textRange = new TextRange(HistoryRtb.Document.ContentStart, HistoryRtb.Document.ContentEnd);
                 System.IO.FileStream VerHist = new System.IO.FileStream(text, FileMode.OpenOrCreate);
-                textRange10.Load(VerHist, System.Windows.DataFormats.Rtf);
+                textRange.Load(VerHist, System.Windows.DataFormats.Rtf);
                 VerHist.Close();
             }
         }
@@ -1426,9 +1426,9 @@ namespace JalsaNia
         {
             if (new System.IO.FileInfo(text).Length > 0)
             {
-                TextRange textRange10 = new TextRange(AboutRtb.Document.ContentStart, AboutRtb.Document.ContentEnd);
+                TextRange textRange = new TextRange(AboutRtb.Document.ContentStart, AboutRtb.Document.ContentEnd);
                 System.IO.FileStream VerHist = new System.IO.FileStream(text, FileMode.OpenOrCreate);
-                textRange10.Load(VerHist, System.Windows.DataFormats.Rtf);
+                textRange.Load(VerHist, System.Windows.DataFormats.Rtf);
                 VerHist.Close();
             }
         }

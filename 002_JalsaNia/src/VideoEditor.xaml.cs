@@ -636,7 +636,7 @@ namespace JalsaNia
             // Thumbnail generation uses the end mark text as its timestamp. Each cut gets its own
             // picture, numbered like its name.
             VideoThumb.Cut = this.VideoEditList.Items.Count;
-            VideoThumb.ThumbnailCreate(sourcePath, this.CutELB.Text.ToString());
+            VideoThumb.ThumbnailCreate(sourcePath, this.CutELB.Text);
             thumbLoc = VideoThumb.ThumbPath;
             bool sub =(bool) this.SubCb.IsChecked;
             try
@@ -731,8 +731,8 @@ namespace JalsaNia
                 ThumbRotate_Value = thumbrotate,
                 ListImage_Thumbnail = thumbLoc,
                 FName = filename,
-                CutS = this.CutSLB.Text.ToString(),
-                CutE = this.CutELB.Text.ToString(),
+                CutS = this.CutSLB.Text,
+                CutE = this.CutELB.Text,
                 TotalTime = this.CutTimeLB.Content.ToString(),
                 EffectBW=EVbw,
                 EffectSepia=EVsep,
