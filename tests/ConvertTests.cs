@@ -251,7 +251,7 @@ namespace ViennaTests
             Media.Reset();
             string source = Path.Combine(Media.Dir, "odd.mkv");
             Media.Run("/usr/bin/ffmpeg", "-y -f lavfi -i testsrc=size=321x241 -t 1 -pix_fmt yuv420p -c:v ffv1 \"" + source + "\"");
-            FFMPEG.ErorCodeDatabase.ReadXml(Path.Combine(Media.Stubs, "../002_JalsaNia/Configs/FFMpeg/ErrorCodes.xml"));
+            FFMPEG.ErorCodeDatabase.ReadXml(Path.Combine(Media.Stubs, "../JalsaNia/Configs/FFMpeg/ErrorCodes.xml"));
             FFMPEG.VCodec = "libx264";
             FFMPEG.Extension = ".mp4";
             var failed = new ManualResetEventSlim();
