@@ -589,7 +589,7 @@ namespace JalsaNia
 
         private void VolumeSl_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            this.videoPlayer.Volume = (double)VolumeSl.Value;
+            this.videoPlayer.Volume = VolumeSl.Value;
             // A volume of zero, set by the slider or by Mute, always shows the mute icon.
             if (VolumeSl.Value == 0)
             {
