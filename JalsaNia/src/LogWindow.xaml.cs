@@ -46,11 +46,17 @@ namespace JalsaNia
             // the lookup throws.
             if (FFMPEG.FFMpegDict.Count > 0)
             {
-                for (; shown < FFMPEG.FFMpegDict[ID].Count(); shown++)
-                {
-                    LogText.Inlines.Add(FFMPEG.FFMpegDict[ID][shown] + "\n");
-                }
+                ShowNewLines();
                 timer.Start();
+            }
+        }
+
+        // Appends the job's lines that the log does not show yet.
+        void ShowNewLines()
+        {
+            for (; shown < FFMPEG.FFMpegDict[ID].Count(); shown++)
+            {
+                LogText.Inlines.Add(FFMPEG.FFMpegDict[ID][shown] + "\n");
             }
         }
 
@@ -59,10 +65,7 @@ namespace JalsaNia
         /// </summary>
         void timer_Tick(object sender, EventArgs e)
         {
-            for (; shown < FFMPEG.FFMpegDict[ID].Count(); shown++)
-            {
-                LogText.Inlines.Add(FFMPEG.FFMpegDict[ID][shown] + "\n");
-            }
+            ShowNewLines();
             // With "Napló görgetése" on, the newest line stays in view.
             if (Scroll)
             {

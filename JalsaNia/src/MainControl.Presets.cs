@@ -604,30 +604,33 @@ namespace JalsaNia
         /// </summary>
         private void X264_X265_Read()
         {
-            // Each key is read from the ini file again on every comparison; a key that is missing
-            // or empty leaves the current encoder value unchanged, and "none" clears it.
-            if (ini.IniReadValue("x264_x265", "x264Presets") != "" && ini.IniReadValue("x264_x265", "x264Presets") != null && ini.IniReadValue("x264_x265", "x264Presets") != "none")
+            // Each key is read once; a key that is missing or empty leaves the current encoder
+            // value unchanged, and "none" clears it.
+            string presets = ini.IniReadValue("x264_x265", "x264Presets");
+            if (presets != "" && presets != null && presets != "none")
             {
-                FFMPEG.presets = ini.IniReadValue("x264_x265", "x264Presets");
+                FFMPEG.presets = presets;
             }
-            else if (ini.IniReadValue("x264_x265", "x264Presets") == "none")
+            else if (presets == "none")
             {
                 FFMPEG.presets = "";
             }
-            if (ini.IniReadValue("x264_x265", "x264ProfileLevel") != "" && ini.IniReadValue("x264_x265", "x264ProfileLevel") != "none")
+            string level = ini.IniReadValue("x264_x265", "x264ProfileLevel");
+            if (level != "" && level != "none")
             {
-                FFMPEG.x264ProfileLevel = ini.IniReadValue("x264_x265", "x264ProfileLevel");
+                FFMPEG.x264ProfileLevel = level;
             }
-            else if (ini.IniReadValue("x264_x265", "x264ProfileLevel") == "none")
+            else if (level == "none")
             {
                 FFMPEG.x264ProfileLevel = "";
             }
             // The placeholders "none" and "Nincs" both mean no CRF value, so either clears it.
-            if (ini.IniReadValue("x264_x265", "x264crf") != "" && ini.IniReadValue("x264_x265", "x264crf") != "none" && ini.IniReadValue("x264_x265", "x264crf") != "Nincs")
+            string crf = ini.IniReadValue("x264_x265", "x264crf");
+            if (crf != "" && crf != "none" && crf != "Nincs")
             {
-                FFMPEG.x264crf = ini.IniReadValue("x264_x265", "x264crf");
+                FFMPEG.x264crf = crf;
             }
-            else if (ini.IniReadValue("x264_x265", "x264crf") == "none" || ini.IniReadValue("x264_x265", "x264crf") == "Nincs")
+            else if (crf == "none" || crf == "Nincs")
             {
                 FFMPEG.x264crf = "";
             }
